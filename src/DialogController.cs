@@ -1,0 +1,52 @@
+using UnityEngine;
+using UnityEngine.UI;
+using System.Collections;
+using System.IO;
+
+namespace Solleren {
+	public class DialogController : MonoBehaviour {
+		private static string screenShotFileName = "screenshot.png";
+
+		void Awake () {
+			if (EventManager.instance.EventTypeVal == EventManager.EventTypeEnum.TAKE_PICTURE) {
+				StartCoroutine(TakePicture());
+			}
+		}
+		
+		void Start () {
+		}
+		
+		void Update () {
+		}
+
+		IEnumerator TakePicture () {
+			Application.CaptureScreenshot(ScreenShotFileName);
+			// Captureが取れるまで抜けない
+			while (!File.Exists (ScreenShotFileName)) {
+				yield return new WaitForEndOfFrame();
+			}
+			string screenPath = Application.persistentDataPath + "/" + ScreenShotFileName;
+			yield return new WaitForEndOfFrame();
+			byte[] readBinary = File.ReadAllBytes (screenPath);
+			var sprite = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+			sprite.LoadImage(readBinary);
+			sprite.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
+			sprite.Apply();
+			// テクスチャをスプライトに変換
+			Sprite newSprite = Sprite.Create(sprite, new Rect(0, 0, Screen.width, Screen.height), new Vector2(0, 0));
+			yield return new WaitForEndOfFrame();
+			transform.GetChild (1).GetChild (0).GetChild (0).GetComponent<Image> ().sprite = newSprite;
+			yield break;
+		}
+
+		public string ScreenShotFileName {
+			set {
+				screenShotFileName = value;
+			}
+			get {
+				return screenShotFileName;
+			}
+		}
+
+	}
+}
