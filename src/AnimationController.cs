@@ -51,7 +51,7 @@ namespace Solleren {
 		}
 
         public void DestroyGameObject() {
-            if (FeverManager.instance.EventTypeVal == (int)FeverManager.EventTypeEnum.HARF) {
+            if (FeverManager.instance.EventTypeVal == (int)FeverManager.EventTypeEnum.FEVER_MODE) {
                 if (EventManager.instance.IsEvent == false) {
                     ThirdPartyManager.instance.ShowIconAd();
                     ThirdPartyManager.instance.SwitchBannerAd(-1);

@@ -8,7 +8,7 @@ namespace Solleren {
 		private static string screenShotFileName = "screenshot.png";
 
 		void Awake () {
-			if (EventManager.instance.EventTypeVal == EventManager.EventTypeEnum.TAKE_PICTURE) {
+			if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SCREEN_SHOT) {
 				StartCoroutine(TakePicture());
 			}
 		}
@@ -22,7 +22,7 @@ namespace Solleren {
 		IEnumerator TakePicture () {
 			Application.CaptureScreenshot(ScreenShotFileName);
 			// Captureが取れるまで抜けない
-			while (!File.Exists (ScreenShotFileName)) {
+			while (!File.Exists (Application.persistentDataPath + "/" + ScreenShotFileName)) {
 				yield return new WaitForEndOfFrame();
 			}
 			string screenPath = Application.persistentDataPath + "/" + ScreenShotFileName;

@@ -1,6 +1,11 @@
 namespace Solleren
 {
 	/// <summary>
+	/// プレイヤーのアニメーション種別.
+	/// </summary>
+	public enum EventTypeEnum { STAND, BOUND, RIGHTWALK, LEFTWALK, STAR }
+
+	/// <summary>
 	/// EventTypeEnumの表示名拡張.
 	/// </summary>
 	internal static class EventTypeEnumExt

@@ -335,10 +335,9 @@ namespace Solleren{
 					FloorHeaderDeviationDecimalText.text = (((double)i % 1)).ToString("#0.000").Substring(2);
 					yield return new WaitForSeconds(waite);
 				}
-			} else {
-				FloorHeaderDeviationIntegerText.text = ((int)currentDev) + ".";
-				FloorHeaderDeviationDecimalText.text = (((double)currentDev % 1)).ToString("#0.000").Substring(2);
 			}
+			FloorHeaderDeviationIntegerText.text = ((int)currentDev) + ".";
+			FloorHeaderDeviationDecimalText.text = (((double)currentDev % 1)).ToString("#0.000").Substring(2);
 
 			yield break;
 		}

@@ -225,8 +225,8 @@ namespace Solleren{
 
 			itemObject.transform.position = itemTransformEulerAngles;
 
-			GameObject itemInstance = Instantiate(itemObject, itemObject.transform.position, itemObject.transform.rotation) as GameObject;
-			itemInstance.name = haveList[CreateIndex].Tag;
+			GameObject itemObjectInstance = Instantiate(itemObject, itemObject.transform.position, itemObject.transform.rotation) as GameObject;
+			itemObjectInstance.name = haveList[CreateIndex].Tag;
 		}
 
 		/// <summary>
@@ -292,8 +292,8 @@ namespace Solleren{
 
 			itemObject.transform.position = itemTransformEulerAngles;
 
-			GameObject itemInstance = Instantiate(itemObject, itemObject.transform.position, itemObject.transform.rotation) as GameObject;
-			itemInstance.name = haveList[createIndex].Tag;
+			GameObject itemObjectInstance = Instantiate(itemObject, itemObject.transform.position, itemObject.transform.rotation) as GameObject;
+			itemObjectInstance.name = haveList[createIndex].Tag;
 		}
 
 		/// <summary>

@@ -75,12 +75,12 @@ namespace Solleren{
 				{
 					if( PlayerInstance.GetComponent<Renderer>().enabled )
 					{
-						if( EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.PROTOTYPE_MENU ||  EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.SHOP ||  EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.EXAM_RESULT ||  EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.ADMIT )
+						if( EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.DIARY ||  EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.PREPARE_STORE ||  EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.MINI_GAME ||  EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.SETTING )
 						{
 							PlayerInstance.GetComponent<Renderer>().enabled = false;
 						}
 					}else{
-						if( EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.SETBACK_STATUS ||  EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.TUTORIAL )
+						if( EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.LEVEL_UP_FADE_IN ||  EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.TUTORIAL )
 						{
 							PlayerInstance.GetComponent<Renderer>().enabled = true;
 						}
@@ -209,7 +209,7 @@ namespace Solleren{
 				GameObject.Destroy( PlayerInstance );
 			}
 			try{
-				if( EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.SETBACK_STATUS )
+				if( EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.LEVEL_UP_FADE_IN )
 				{
 					Vector2 displayCenter = Camera.main.ViewportToWorldPoint(new Vector2( Config.PLAYER_FADE_OUT_X , Config.DISPLAY_LIMIT_MAX_Y ) );
 					PlayerInstance = Instantiate( Player[ PlayerStatus.Level ] , new Vector3( displayCenter.x, 0 , 0 ) , Quaternion.identity) as GameObject;
