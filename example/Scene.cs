@@ -88,7 +88,7 @@ static class Scene
 		dialog.gameObject.AddComponent<DialogController>();
 		Picture(dialog, "Background");
 		Transform body = Empty(Empty(dialog, "Content"), "Body");
-		Transform shot = Empty(body, "ScreenShot");
+		Transform shot = Picture(body, "ScreenShot").transform;
 		Picture(shot, "ScreenShotImage");
 		Label(Empty(shot, "Incentive"), "IncentiveText");
 		Transform chara = Empty(Empty(body, "Character"), "Panel");
@@ -161,7 +161,7 @@ static class Scene
 		items.BalloonTransform = Host.MakePrefab(balloon).transform;
 		GameObject count = Ui("CountNumber", null, typeof(BalloonController));
 		Label(count.transform, "CountText");
-		Picture(count.transform, "ItemMark", false);
+		Picture(count.transform, "ItemMark", false).sprite = Blank("itemmark", 40, 40);
 		items.CountNumberTransform = Host.MakePrefab(count).transform;
 
 		// FloorManager: the floor canvas, the floor sprite, home sprites per level, the store sprite

@@ -402,10 +402,13 @@ namespace UnityEngine
 			var text = go.GetComponent<Text>();
 			if (text != null && text.enabled && !string.IsNullOrEmpty(text.text)) texts.Add(Quote(text.text));
 			var button = go.GetComponent<Button>();
+			var image = go.GetComponent<Image>();
+			if (button == null && image != null && image.enabled && !string.IsNullOrEmpty(image.sprite?.name)) texts.Add("<" + image.sprite.name + ">");
 			if (button != null && button.enabled)
 			{
 				int k = Buttons().Where(b => b.name == go.name).TakeWhile(b => b != button).Count() + 1;
-				buttons.Add(go.name + (k > 1 ? "#" + k : "") + (button.interactable ? "" : "(off)"));
+				Text label = go.GetComponentsInTree().OfType<Text>().FirstOrDefault(t => !string.IsNullOrEmpty(t.text));
+				buttons.Add(go.name + (k > 1 ? "#" + k : "") + (button.interactable ? "" : "(off)") + (!string.IsNullOrEmpty(image?.sprite?.name) ? "<" + image.sprite.name + ">" : "") + (label != null ? "=" + Quote(label.text) : ""));
 			}
 			foreach (Transform child in go.transform.children) Walk(child.gameObject, texts, buttons);
 		}
