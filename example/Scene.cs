@@ -10,7 +10,7 @@ using UnityEngine;
 using UnityEngine.UI;
 using NendUnityPlugin.AD;
 
-static class Scene
+public static class Scene
 {
 	static Sprite Blank(string name, int width, int height)
 	{

@@ -86,3 +86,19 @@ sealed class Game : IDisposable
 
 	public void Dispose() { if (!process.HasExited) process.Kill(); process.Dispose(); }
 }
+
+static class Screens
+{
+	/// <summary>The screen positions of the items on a printed screen.</summary>
+	public static System.Collections.Generic.List<(int x, int y)> Items(string screen) { return Sprites(screen, @"item\d"); }
+
+	public static (int x, int y) Player(string screen) { return Sprites(screen, "Player")[0]; }
+
+	public static System.Collections.Generic.List<(int x, int y)> Sprites(string screen, string name)
+	{
+		var list = new System.Collections.Generic.List<(int, int)>();
+		foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(screen, @"\b" + name + @" \((-?\d+),(-?\d+)\)"))
+			list.Add((int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value)));
+		return list;
+	}
+}

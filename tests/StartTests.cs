@@ -7,7 +7,7 @@ public class StartTests
 	{
 		string fresh = Game.Play(Game.Folder(), "wait 4", "screen");
 		Assert.Contains("TalkEventCanvas(Clone): \"ワシは受験の先生じゃ\" \"よろしくおねがいします\"", fresh);
-		Assert.DoesNotContain("FloorCanvas", fresh);
+		Assert.DoesNotContain("回目", fresh);
 		Assert.DoesNotContain("Exception", fresh);
 
 		string data = Game.Saved(("PlayerLevel", 1), ("PlayerDeviation", "45.25"), ("PlayerDeadCount", 2), ("PlayerCoin", 130));

@@ -385,7 +385,6 @@ namespace UnityEngine
 				var texts = new List<string>();
 				var buttons = new List<string>();
 				Walk(root, texts, buttons);
-				if (texts.Count + buttons.Count == 0) continue;
 				sb.Append("  ").Append(root.name).Append(": ").Append(string.Join(" ", texts)).Append('\n');
 				if (buttons.Count > 0) sb.Append("    buttons: ").Append(string.Join(" ", buttons)).Append('\n');
 			}
