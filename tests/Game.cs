@@ -97,7 +97,7 @@ static class Screens
 	public static System.Collections.Generic.List<(int x, int y)> Sprites(string screen, string name)
 	{
 		var list = new System.Collections.Generic.List<(int, int)>();
-		foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(screen, @"\b" + name + @" \((-?\d+),(-?\d+)\)"))
+		foreach (System.Text.RegularExpressions.Match m in System.Text.RegularExpressions.Regex.Matches(screen, @"\b" + name + @"(?:<[^>]*>)? \((-?\d+),(-?\d+)\)"))
 			list.Add((int.Parse(m.Groups[1].Value), int.Parse(m.Groups[2].Value)));
 		return list;
 	}

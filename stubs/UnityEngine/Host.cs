@@ -390,7 +390,7 @@ namespace UnityEngine
 			}
 			if (DialogManager.Instance.IsOpen) sb.Append("  dialog: ").Append(DialogManager.Instance.Describe()).Append('\n');
 			var sprites = components.OfType<SpriteRenderer>().Where(r => !r.destroyed && !r.gameObject.isAsset && r.isActiveAndEnabled && r.sprite != null)
-				.Select(r => { Vector3 p = Camera.main.WorldToScreenPoint(r.transform.position); return r.name + " (" + (int)Math.Round(p.x) + "," + (int)Math.Round(p.y) + ")"; });
+				.Select(r => { Vector3 p = Camera.main.WorldToScreenPoint(r.transform.position); return r.name + (r.sprite.name != r.name ? "<" + r.sprite.name + ">" : "") + " (" + (int)Math.Round(p.x) + "," + (int)Math.Round(p.y) + ")"; });
 			sb.Append("  world: ").Append(string.Join(" ", sprites)).Append("\n[/screen]");
 			return sb.ToString();
 		}
