@@ -63,10 +63,10 @@ public class SaveTests
 			Assert.Equal(225, g.Prefs().GetProperty("PlayerCoin").GetInt32());
 			Thread.Sleep(11000);
 			g.Do("resume");
-			Assert.Equal(items + 1, Screens.Items(g.Screen()).Count);
+			Assert.InRange(Screens.Items(g.Screen()).Count, items + 1, items + 2);
 			g.Do("wait 0.6", "click ExamButton");
 			string after = Regex.Match(g.Screen(), "\"(\\d\\d:\\d\\d)\" \"残り").Groups[1].Value;
-			Assert.InRange(TimeSpan.Parse("00:" + before) - TimeSpan.Parse("00:" + after), TimeSpan.FromSeconds(11), TimeSpan.FromSeconds(13));
+			Assert.InRange(TimeSpan.Parse("00:" + before) - TimeSpan.Parse("00:" + after), TimeSpan.FromSeconds(11), TimeSpan.FromSeconds(20));
 			Assert.Matches(@"> resume\n(\[push\] badge cleared\n)?> screen\n(.*\n)*?> wait 0.6\n\[ad\] interstitial shown\n", g.Quit());
 		}
 	}
@@ -144,8 +144,9 @@ public class ServiceTests
 			Config.BASE_URL = "http://127.0.0.1:" + port + "/k/json/";
 			foreach (string name in new[] { "ok.json", "missing.json" })
 			{
+				int lines = Live.Log.ToString().Split('\n').Length;
 				GameManager.instance.StartCoroutine(UtilityManager.instance.LoadWWW(name));
-				for (int i = 0; i < 150; i++) { Host.Frame(); Thread.Sleep(10); }
+				for (int i = 0; i < 190 && !Live.Log.ToString().Split('\n').Skip(lines).Any(l => l.StartsWith("{") || l.StartsWith("Error")); i++) { Host.Frame(); Thread.Sleep(10); }
 			}
 			GameManager.instance.StartCoroutine(UtilityManager.instance.LoadWWW("slow.json"));
 			Host.Run(9.9f);

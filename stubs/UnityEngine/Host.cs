@@ -229,7 +229,7 @@ namespace UnityEngine
 				if (c is MonoBehaviour b && b.awoken) Call(b, "OnDestroy", null);
 				c.destroyed = true;
 				if (!(c is Transform)) c.gameObject.components.Remove(c);
-				foreach (Coroutine r in coroutines) if (r.owner == c) r.done = true;
+				foreach (Coroutine r in coroutines) if (ReferenceEquals(r.owner, c)) r.done = true;
 			}
 			else obj.destroyed = true;
 		}
