@@ -55,7 +55,7 @@ public class DialogManager
 		answer = null;
 		Console.WriteLine("[dialog] pressed " + label);
 		try { a(i); }
-		catch (Exception e) { Console.WriteLine(e.GetType().Name + ": " + e.Message); }
+		catch (Exception e) { Host.Report(e); }
 		return true;
 	}
 }
