@@ -14,9 +14,7 @@ public static class Scene
 {
 	static Sprite Blank(string name, int width, int height)
 	{
-		Sprite s = Sprite.Create(new Texture2D(width, height) { name = name }, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
-		s.name = name;
-		return s;
+		return Sprite.Create(new Texture2D(width, height) { name = name }, new Rect(0, 0, width, height), new Vector2(0.5f, 0.5f));
 	}
 
 	/// <summary>A UI node (with a RectTransform) under a parent, with the given components.</summary>
