@@ -41,6 +41,13 @@ public static class Scene
 		return b;
 	}
 
+	/// <summary>The Facebook and Twitter buttons of a result screen, wired to its share handlers.</summary>
+	static void ShareButtons(Transform parent, string prefix, Component controller)
+	{
+		Btn(parent, prefix + "FacebookButton", controller, "ClickEventFaceBookShare");
+		Btn(parent, prefix + "TwitterButton", controller, "ClickEventTwitterShare");
+	}
+
 	static Canvas CanvasPrefab(string name, out Transform root) { GameObject go = Ui(name, null, typeof(Canvas)); root = go.transform; return go.GetComponent<Canvas>(); }
 
 	static T Prefab<T>(T c) where T : Component { Host.MakePrefab(c.gameObject); return c; }
@@ -234,8 +241,7 @@ public static class Scene
 		Picture(hidden, "HideImage");
 		Transform hideFooter = Empty(Empty(hidden, "HideFooterBox"), "HideFooterFrame").parent;
 		Transform shares = Empty(hideFooter, "HideFooter");
-		Btn(shares, "SetbackFacebookButton", src, "ClickEventFaceBookShare");
-		Btn(shares, "SetbackTwitterButton", src, "ClickEventTwitterShare");
+		ShareButtons(shares, "Setback", src);
 		Btn(sr, "SetbackShowHideButton", src, "ClickEventShowHideContent");
 		Btn(sr, "SetbackCloseButton", src, "ClickEventClose");
 		src.FailureZasetsuAnimation = Clips(Ui("Impact", sr), ("FailureZasetsuShake", 0.5f, null));
@@ -384,8 +390,7 @@ public static class Scene
 		Btn(ok, "SuccessShowHideButton", suc, "ClickEventShowHideContent");
 		Transform okHidden = Empty(ok, "HideContent");
 		Picture(okHidden, "HideImage");
-		Btn(okHidden, "SuccessFacebookButton", suc, "ClickEventFaceBookShare");
-		Btn(okHidden, "SuccessTwitterButton", suc, "ClickEventTwitterShare");
+		ShareButtons(okHidden, "Success", suc);
 		suc.ImpactGokakuAnimation = Clips(Ui("Impact", ok), ("SuccessGoKaku", 0.5f, null));
 		mini.MiniGameCanvases[4] = Prefab(success);
 
@@ -405,8 +410,7 @@ public static class Scene
 		Btn(ng, "FailureShowHideButton", fail, "ClickEventShowHideContent");
 		Transform ngHidden = Empty(ng, "HideContent");
 		Picture(ngHidden, "HideImage");
-		Btn(ngHidden, "FailureFacebookButton", fail, "ClickEventFaceBookShare");
-		Btn(ngHidden, "FailureTwitterButton", fail, "ClickEventTwitterShare");
+		ShareButtons(ngHidden, "Failure", fail);
 		mini.MiniGameCanvases[5] = Prefab(failure);
 	}
 

@@ -23,13 +23,16 @@ sealed class Game : IDisposable
 		return dir;
 	}
 
-	/// <summary>A save whose tutorial has ended, with the given PlayerPrefs on top.</summary>
-	public static string Saved(params (string key, object value)[] prefs)
+	/// <summary>PlayerPrefs of a save whose tutorial has ended, with the given ones on top.</summary>
+	public static Dictionary<string, object> SavePrefs((string key, object value)[] prefs)
 	{
 		var all = new Dictionary<string, object> { ["IsTutorialEnded"] = "True" };
 		foreach (var (k, v) in prefs) all[k] = v;
-		return Folder(all);
+		return all;
 	}
+
+	/// <summary>A data folder holding such a save.</summary>
+	public static string Saved(params (string key, object value)[] prefs) { return Folder(SavePrefs(prefs)); }
 
 	public Game(string data)
 	{

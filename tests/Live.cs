@@ -33,13 +33,8 @@ static class Live
 		Host.Run(seconds);
 	}
 
-	/// <summary>A save whose tutorial has ended, with the given PlayerPrefs on top.</summary>
-	public static void Saved(params (string key, object value)[] prefs)
-	{
-		var all = new Dictionary<string, object> { ["IsTutorialEnded"] = "True" };
-		foreach (var (k, v) in prefs) all[k] = v;
-		Start(all);
-	}
+	/// <summary>Starts on a save whose tutorial has ended, with the given PlayerPrefs on top.</summary>
+	public static void Saved(params (string key, object value)[] prefs) { Start(Game.SavePrefs(prefs)); }
 
 	/// <summary>Calls a private method of a game object.</summary>
 	public static object Call(object target, string method, params object[] args)
