@@ -140,7 +140,7 @@ public class ExamRuleTests
 	[Fact]
 	public void TimeAwayCarriesIntoPointsAndSecondsUpToThree()
 	{
-		Live.Saved();
+		Live.Saved(("examExcuteCount", 0), ("examExcuteCuredSec", 2000));
 		var mini = MiniGameManager.instance;
 		PlayerPrefs.SetInt("examExcuteCount", 0);
 		PlayerPrefs.SetInt("examExcuteCuredSec", 2000);
