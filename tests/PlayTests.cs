@@ -176,6 +176,22 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void ATalkClickedInTheFrameItAppearsGoesOn()
+	{
+		using (var g = new Game(Game.Saved(("PlayerDeviation", "42.9"))))
+		{
+			g.Do("seed 3", "wait 12");
+			var (x, y) = Screens.Items(g.Screen())[0];
+			g.Do($"tap {x} {y}");
+			for (int i = 0; i < 200 && !g.Screen().Contains("TalkEventCanvas(Clone)"); i++) g.Do("wait 0.05");
+			Talk(g, 5);
+			g.Do("wait 4");
+			Assert.Contains("DialogCanvas(Clone): \"見習い受験生\"", g.Screen());
+			Assert.DoesNotContain("Exception", g.Quit());
+		}
+	}
+
+	[Fact]
 	public void TheItemLimitIsTheLargestOwnedItemCount()
 	{
 		Assert.Equal(8, Screens.Items(Game.Play(Game.Saved(), "wait 200", "screen")).Count);

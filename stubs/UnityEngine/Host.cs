@@ -294,12 +294,7 @@ namespace UnityEngine
 			Input.touches.Clear(); Input.touches.AddRange(Input.pending); Input.pending.Clear();
 
 			Component[] now = components.Where(c => !c.destroyed && !c.gameObject.isAsset).ToArray();
-			foreach (Component c in now)
-				if (c is MonoBehaviour b && b.awoken && !b.started && !b.destroyed && b.isActiveAndEnabled)
-				{
-					b.started = true;
-					Call(b, "Start", null);
-				}
+			StartPending(now);
 			foreach (Component c in now)
 			{
 				if (c.destroyed || !(c is Behaviour b) || !b.isActiveAndEnabled) continue;
@@ -318,6 +313,17 @@ namespace UnityEngine
 			coroutines.RemoveAll(c => c.done);
 			if (frame % 200 == 0) components.RemoveAll(c => c.destroyed);
 			Input.touches.Clear();
+		}
+
+		/// <summary>Start of each awoken active script that has not had it yet.</summary>
+		static void StartPending(Component[] now)
+		{
+			foreach (Component c in now)
+				if (c is MonoBehaviour b && b.awoken && !b.started && !b.destroyed && b.isActiveAndEnabled)
+				{
+					b.started = true;
+					Call(b, "Start", null);
+				}
 		}
 
 		/// <summary>Runs frames for the given game time.</summary>
@@ -340,9 +346,11 @@ namespace UnityEngine
 			return components.OfType<Button>().Where(b => !b.destroyed && !b.gameObject.isAsset && b.isActiveAndEnabled).OrderBy(b => b.gameObject.order);
 		}
 
-		/// <summary>Clicks the active UI button of that name ("name#2" for the second of that name).</summary>
+		/// <summary>Clicks the active UI button of that name ("name#2" for the second of that name), in the next
+		/// frame's updates as Unity's event system does: scripts created since the last frame get their Start first.</summary>
 		public static string Click(string name)
 		{
+			StartPending(components.ToArray());
 			if (DialogManager.Instance.IsOpen) return "a dialog is open";
 			int k = 1, hash = name.LastIndexOf('#');
 			if (hash > 0 && int.TryParse(name.Substring(hash + 1), out k)) name = name.Substring(0, hash);
