@@ -363,14 +363,14 @@ namespace Solleren
                         // メッセージ表示
                         BalloonText.text = itemHowToGetJson["message"].Get<string>();
 
-                        TapCount++;
-
                         // index == 最大数-1の場合にイベント終了
                         if (TutorialJson["store"].Count - 1 <= TapCount)
                         {
                             StoreFilter.SetActive(false);
                             IsStoreEnded = true;
                         }
+
+                        TapCount++;
                     }
 
                     break;

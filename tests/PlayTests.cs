@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using Solleren;
 using Xunit;
@@ -84,6 +85,17 @@ public class PlayTests
 		string again = Game.Play(data, "wait 4", "screen");
 		Assert.DoesNotContain("TalkEventCanvas", again);
 		Assert.DoesNotContain("TutorialCanvas", again);
+	}
+
+	[Fact]
+	public void TheStoreStepEndsAtItsLastMessage()
+	{
+		string data = Game.Folder(new Dictionary<string, object> { ["IsPrologueEnded"] = "True", ["IsItemHowToGetEnded"] = "True",
+			["IsItemInstantiateEnded"] = "True", ["IsItemGetsEnded"] = "True", ["IsExamEnded"] = "True" });
+		string first = Game.Play(data, "wait 4", "screen");
+		Assert.Contains("TutorialCanvas(Clone): \"コインでアイテムを買えるぞい\"", first);
+		string again = Game.Play(data, "wait 4", "screen");
+		Assert.Contains("TutorialCanvas(Clone): \"コインでアイテムを買えるぞい\"", again);
 	}
 
 	[Fact]
