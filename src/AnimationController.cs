@@ -19,6 +19,7 @@ namespace Solleren {
 			{
 				targetTransf.position = originPosition + UnityEngine.Random.insideUnitSphere * shake_intensity;
 				shake_intensity -= shake_decay;
+				if (shake_intensity <= 0) targetTransf.position = originPosition;
 			}
 		}
 

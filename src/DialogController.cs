@@ -6,6 +6,7 @@ using System.IO;
 namespace Solleren {
 	public class DialogController : MonoBehaviour {
 		private static string screenShotFileName = "screenshot.png";
+		private Sprite pictureSprite = null;
 
 		void Awake () {
 			if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SCREEN_SHOT) {
@@ -17,6 +18,13 @@ namespace Solleren {
 		}
 		
 		void Update () {
+		}
+
+		void OnDestroy () {
+			if (pictureSprite != null) {
+				Destroy (pictureSprite.texture);
+				Destroy (pictureSprite);
+			}
 		}
 
 		IEnumerator TakePicture () {
@@ -34,6 +42,7 @@ namespace Solleren {
 			sprite.Apply();
 			// テクスチャをスプライトに変換
 			Sprite newSprite = Sprite.Create(sprite, new Rect(0, 0, Screen.width, Screen.height), new Vector2(0, 0));
+			pictureSprite = newSprite;
 			yield return new WaitForEndOfFrame();
 			transform.GetChild (1).GetChild (0).GetChild (0).GetComponent<Image> ().sprite = newSprite;
 			yield break;

@@ -15,6 +15,7 @@ namespace Solleren
             if (instance != null)
             {
                 Destroy(gameObject);
+                return;
             }
             instance = this;
         }

@@ -40,6 +40,7 @@ namespace Solleren
 			//二重起動防止
 			if (instance != null) {
 				Destroy(this.gameObject);
+				return;
 			}
 
 			//インスタンスを作成

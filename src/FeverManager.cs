@@ -12,7 +12,7 @@ namespace Solleren
 		*************/
 		private static int eventTypeVal = -1;
 
-		private static IEnumerator createFeverButtonCoroutine = null;
+		private IEnumerator createFeverButtonCoroutine = null;
 
 		private static int feverCount = 0;
 
@@ -33,6 +33,7 @@ namespace Solleren
 			//二重起動防止
 			if (instance != null) {
 				Destroy(this.gameObject);
+				return;
 			}
 
 			//インスタンスを作成

@@ -88,6 +88,7 @@ namespace Solleren{
 		void Awake(){
 			if (instance != null){
 				Destroy(gameObject);
+				return;
 			}
 			instance = this;
 		}
@@ -351,7 +352,7 @@ namespace Solleren{
 			IsDisplayLight = true;
 			float time = 0;
 			while (time <= interval) {
-				fadeAlpha = Mathf.Lerp(1, maxAlpha, time);
+				fadeAlpha = Mathf.Lerp(1, maxAlpha, time / interval);
 				time = time + Time.deltaTime;
 				yield return 0;
 			}
@@ -362,6 +363,7 @@ namespace Solleren{
 				onCompleate();
 			}
 
+			yield return 0;
 			IsDisplayLight = false;
 		}
 
@@ -373,11 +375,12 @@ namespace Solleren{
 			var LfadeAlpha = fadeAlpha;
 			float time = 0;
 			while (time <= interval) {
-				fadeAlpha = Mathf.Lerp(LfadeAlpha, 1, time);
+				fadeAlpha = Mathf.Lerp(LfadeAlpha, 1, time / interval);
 				time = time + Time.deltaTime;
 				yield return 0;
 			}
 			fadeAlpha = 1;
+			yield return 0;
 			IsDisplayLight = false;
 		}
 		#endregion

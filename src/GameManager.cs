@@ -27,6 +27,7 @@ namespace Solleren{
 		void Awake() {
 			if (instance != null) {
 				Destroy(gameObject);
+				return;
 			}
 			instance = this;
 

@@ -115,6 +115,7 @@ namespace Solleren{
 		void Awake(){
 			if (instance != null){
 				Destroy(gameObject);
+				return;
 			}
 			instance = this;
 
@@ -171,7 +172,7 @@ namespace Solleren{
                 string name = item["name"].Get<string>();
                 int number = (int)item["number"].Get<long>();
                 string tag = item["tag"].Get<string>();
-                double ratio = double.Parse(item["ratio"].Get<string>());
+                double ratio = double.Parse(item["ratio"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
                 int price = (int)item["price"].Get<long>();
                 int setback = (int)item["setback"].Get<long>();
                 string reason = item["reason"].Get<string>();
@@ -214,7 +215,7 @@ namespace Solleren{
 			}
 
             int CreateIndex = UnityEngine.Random.Range(0, haveList.Count);
-			GameObject itemObject = ItemObjs[CreateIndex];
+			GameObject itemObject = ItemObjs[haveList[CreateIndex].Number];
 			Vector2 itemTransformEulerAngles = itemObject.transform.position;
 
 			// カメラから見た横方向の画面端から端までをビューポート座標　0 〜 1　などで表現
@@ -283,7 +284,7 @@ namespace Solleren{
 			}
 
 			int createIndex = UnityEngine.Random.Range(0, haveList.Count);
-			GameObject itemObject = ItemObjs[createIndex];
+			GameObject itemObject = ItemObjs[haveList[createIndex].Number];
 			Vector2 itemTransformEulerAngles = itemObject.transform.position;
 
 			// カメラから見た横方向の画面端から端までをビューポート座標　0 〜 1　などで表現

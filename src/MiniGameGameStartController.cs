@@ -159,7 +159,7 @@ namespace Solleren
 				AnswerButtonAnimation [slideInCount].Play ("SlideIn");
 				slideInCount++;
 			} else {
-				for (int i = 0; i < slideInCount; i++)
+				for (int i = 0; i < slideInCount && i < answerClassList.Count; i++)
 				{
 					AnswerButtons [i].interactable = true;
 				}

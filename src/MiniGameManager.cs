@@ -87,6 +87,7 @@ namespace Solleren{
 			if( instance != null )
 			{
 				Destroy( gameObject );
+				return;
 			}
 			instance = this;
 			
@@ -475,7 +476,7 @@ namespace Solleren{
 					AnswerClass answerClass = new AnswerClass( answer );
 					answerClass.AnswerResult = Convert.ToBoolean( answerJson[ "answerResult" ].Get<string>() );
 					answerClass.Ratio = ( int )( long ) answerJson[ "ratio" ].Get<long>();
-					answerClass.Deviation = double.Parse( answerJson[ "deviation" ].Get<string>() );
+					answerClass.Deviation = double.Parse( answerJson[ "deviation" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture );
 					answerClassList.Add( answerClass );
 				}
 

@@ -50,6 +50,7 @@ namespace Solleren{
 			if( instance != null )
 			{
 				Destroy( gameObject );
+				return;
 			}
 			instance = this;
 
@@ -109,14 +110,14 @@ namespace Solleren{
 				int number = ( int )( long ) json[ i ]["number"].Get<long>();
 				string tag = ( string )json[i]["tag"].Get<string>();
 				int level = ( int ) ( long )json[ i ][ "level" ].Get<long>();
-				double deviation = double.Parse( json[ i ][ "deviation" ].Get<string>() );
-				double nextDeviation =  ( json.Count <= i + 1 ) ? Config.DEVIATION_LIMIT : double.Parse( json[ i + 1 ][ "deviation" ].Get<string>());
+				double deviation = double.Parse( json[ i ][ "deviation" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture );
+				double nextDeviation =  ( json.Count <= i + 1 ) ? Config.DEVIATION_LIMIT : double.Parse( json[ i + 1 ][ "deviation" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
 				string description = json[ i ]["description"].Get<string>();
 				string message = json[ i ]["message"].Get<string>();
 				
-				EyeClass eyeClass = new EyeClass( double.Parse( json[i]["ronin"]["eye"]["x"].Get<string>() ) ,  1.0  - double.Parse( json[i]["ronin"]["eye"]["y"].Get<string>() ) );
+				EyeClass eyeClass = new EyeClass( double.Parse( json[i]["ronin"]["eye"]["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture ) ,  1.0  - double.Parse( json[i]["ronin"]["eye"]["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture ) );
 				
-				RoninUIClass roninUIClass = new RoninUIClass( double.Parse( json[i]["ronin"]["scale"].Get<string>() ) , double.Parse( json[i]["ronin"]["topmargin"].Get<string>() ) , double.Parse( json[i]["ronin"]["rightmargin"].Get<string>() ) ,eyeClass, bool.Parse( json[i]["ronin"]["isAnger"].Get<string>() ) );
+				RoninUIClass roninUIClass = new RoninUIClass( double.Parse( json[i]["ronin"]["scale"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture ) , double.Parse( json[i]["ronin"]["topmargin"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture ) , double.Parse( json[i]["ronin"]["rightmargin"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture ) ,eyeClass, bool.Parse( json[i]["ronin"]["isAnger"].Get<string>() ) );
 				
 				CharacterClass characterClass = new CharacterClass( name , number , tag , level , deviation , nextDeviation , description , message , roninUIClass );
 				
@@ -220,6 +221,7 @@ namespace Solleren{
 			}catch ( Exception ex ){
 				Debug.Log( ex.Message );
 				PlayerInstance = null;
+				return;
 			}
 			PlayerInstance.name = "Player";
 			instance.PlayerController = PlayerInstance.transform.GetComponent<PlayerController>();

@@ -49,6 +49,7 @@ namespace Solleren {
 			if( instance != null )
 			{
 				Destroy( gameObject );
+				return;
 			}
 			instance = this;
 		}

@@ -45,6 +45,7 @@ namespace Solleren{
 			if( instance != null )
 			{
 				Destroy( gameObject );
+				return;
 			}
 			
 			instance = this;
@@ -55,8 +56,8 @@ namespace Solleren{
 			
 			musicSource.volume = MUSIC_VOLUME;
 
-			efecteSource.pitch = float.Parse( SoundJson[ "effect" ][ "pitch" ].Get<string>() );
-			efecteSource.volume = float.Parse( SoundJson[ "effect" ][ "volume" ].Get<string>() );
+			efecteSource.pitch = float.Parse( SoundJson[ "effect" ][ "pitch" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture );
+			efecteSource.volume = float.Parse( SoundJson[ "effect" ][ "volume" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture );
 		}
 
 		// Use this for initialization
@@ -68,7 +69,7 @@ namespace Solleren{
 			}
 			else
 			{
-				musicSource.mute = false;
+				musicSource.mute = true;
 			}
 
 		}
@@ -153,8 +154,8 @@ namespace Solleren{
 			if ( clip != musicSource.clip) {
 				musicSource.clip = clip;
 				
-				musicSource.pitch = float.Parse( SoundJson[ "music" ][ ( int )type ][ "pitch" ].Get<string>());
-				musicSource.volume = float.Parse( SoundJson[ "music" ][ ( int )type ] [ "volume" ].Get<string>() );
+				musicSource.pitch = float.Parse( SoundJson[ "music" ][ ( int )type ][ "pitch" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
+				musicSource.volume = float.Parse( SoundJson[ "music" ][ ( int )type ] [ "volume" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture );
 				
 				if( !IsMute )
 				{

@@ -102,7 +102,7 @@ namespace Solleren
                 if (itemTag.Contains("item"))
                 {
                     string itemName = itemNode["name"].Get<string>();
-                    double ratio = Double.Parse(itemNode["ratio"].Get<string>());
+                    double ratio = Double.Parse(itemNode["ratio"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
                     int itemPrice = (int)(itemNode["price"].Get<long>());
 
                     string itemPreName = itemPreNode["name"].Get<string>();

@@ -66,6 +66,7 @@ namespace Solleren
             {
                 // インスタンスが既に生成されていた場合は破棄
                 Destroy(gameObject);
+                return;
             }
 
             instance = this;
@@ -162,7 +163,7 @@ namespace Solleren
                 string name = data["name"].Get<string>();
                 int number = (int)data["number"].Get<long>();
                 string tag = data["tag"].Get<string>();
-                double upDeviation = double.Parse(data["upDeviation"].Get<string>());
+                double upDeviation = double.Parse(data["upDeviation"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
                 int price = (int)data["price"].Get<long>();
                 string successMessage = data["successMessage"].Get<string>();
                 string failureMessage = data["failureMessage"].Get<string>();

@@ -75,6 +75,7 @@ namespace Solleren
             {
                 // インスタンスが既に生成されていた場合は破棄
                 Destroy(gameObject);
+                return;
             }
 
             instance = this;

@@ -222,6 +222,7 @@ namespace Solleren
             {
                 // インスタンスが既に生成されていた場合は破棄
                 Destroy(gameObject);
+                return;
             }
 
             instance = this;
@@ -266,8 +267,8 @@ namespace Solleren
                     if (TutorialJson["itemHowToGet"].Count > TapCount)
                     {
                         JsonNode itemHowToGetJson = TutorialJson["itemHowToGet"][TapCount];
-                        float x = Screen.width * float.Parse(itemHowToGetJson["x"].Get<string>());
-                        float y = Screen.height * float.Parse(itemHowToGetJson["y"].Get<string>());
+                        float x = Screen.width * float.Parse(itemHowToGetJson["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
+                        float y = Screen.height * float.Parse(itemHowToGetJson["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
                         TouchTriangle.position = new Vector3(x, y, 0f);
 
                         bool isActiveTrigger = bool.Parse(itemHowToGetJson["tap"].Get<string>());
@@ -276,7 +277,7 @@ namespace Solleren
                         if (!isActiveTrigger)
                         {
                             TouchButton.interactable = false;
-                            ItemManager.instance.InstantiateTutorialItem(float.Parse(itemHowToGetJson["x"].Get<string>()), float.Parse(itemHowToGetJson["y"].Get<string>()));
+                            ItemManager.instance.InstantiateTutorialItem(float.Parse(itemHowToGetJson["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture), float.Parse(itemHowToGetJson["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture));
                         }
                         else
                         {
@@ -329,8 +330,8 @@ namespace Solleren
                     if (TutorialJson["exam"].Count > TapCount)
                     {
                         JsonNode itemHowToGetJson = TutorialJson["exam"][TapCount];
-                        float x = Screen.width * float.Parse(itemHowToGetJson["x"].Get<string>());
-                        float y = Screen.height * float.Parse(itemHowToGetJson["y"].Get<string>());
+                        float x = Screen.width * float.Parse(itemHowToGetJson["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
+                        float y = Screen.height * float.Parse(itemHowToGetJson["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
                         TouchTriangle.position = new Vector3(x, y, 0f);
                         TouchTriangle.gameObject.SetActive(true);
                         TouchButton.interactable = bool.Parse(itemHowToGetJson["tap"].Get<string>());
@@ -355,8 +356,8 @@ namespace Solleren
                     if (TutorialJson["store"].Count > TapCount)
                     {
                         JsonNode itemHowToGetJson = TutorialJson["store"][TapCount];
-                        float x = Screen.width * float.Parse(itemHowToGetJson["x"].Get<string>());
-                        float y = Screen.height * float.Parse(itemHowToGetJson["y"].Get<string>());
+                        float x = Screen.width * float.Parse(itemHowToGetJson["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
+                        float y = Screen.height * float.Parse(itemHowToGetJson["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
                         TouchTriangle.position = new Vector3(x, y, 0f);
                         TouchButton.interactable = bool.Parse(itemHowToGetJson["tap"].Get<string>());
 

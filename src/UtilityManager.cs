@@ -56,11 +56,11 @@ namespace Solleren
 
 		void Awake()
 		{
-			// A second copy destroys its own GameObject; the following assignment still runs in
-			// that call.
+			// A second copy destroys its own GameObject and goes no further.
 			if (instance != null)
 			{
 				Destroy(this.gameObject);
+				return;
 			}
 			instance = this;
 
@@ -649,6 +649,12 @@ namespace Solleren
 			LTex2D.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
 			LTex2D.Apply();
 
+			// 前回のスクリーンショットを解放
+			if (ScreenShotSprite != null)
+			{
+				Destroy(ScreenShotSprite.texture);
+				Destroy(ScreenShotSprite);
+			}
 			// Pivot at the bottom-left corner.
 			ScreenShotSprite = Sprite.Create(LTex2D, new Rect(0, 0, Screen.width, Screen.height), new Vector2(0, 0));
 			yield return new WaitForEndOfFrame();

@@ -227,6 +227,19 @@ public class EventRuleTests
 		Assert.Equal("false", PlayerPrefs.GetString("isIncFeverShareEnded"));
 	}
 
+	[Fact]
+	public void ANewScreenshotReleasesThePreviousOne()
+	{
+		Live.Saved();
+		GameManager.instance.StartCoroutine(UtilityManager.instance.TakeScreenShot());
+		Host.Run(0.5f);
+		Sprite first = UtilityManager.instance.ScreenShotSprite;
+		GameManager.instance.StartCoroutine(UtilityManager.instance.TakeScreenShot());
+		Host.Run(0.5f);
+		Assert.True(first.texture == null);
+		Assert.False(UtilityManager.instance.ScreenShotSprite.texture == null);
+	}
+
 	static void ComeBackAfter(double seconds)
 	{
 		EventManager.instance.EventStart(EventManager.EventTypeEnum.FEVER_DIALOG_REVIEW);

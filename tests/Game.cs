@@ -34,11 +34,13 @@ sealed class Game : IDisposable
 	/// <summary>A data folder holding such a save.</summary>
 	public static string Saved(params (string key, object value)[] prefs) { return Folder(SavePrefs(prefs)); }
 
-	public Game(string data)
+	/// <summary>Starts the example on that data folder, in the given locale (dotted decimals by default).</summary>
+	public Game(string data, string locale = "C.UTF-8")
 	{
 		Data = data;
 		var info = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Example.dll") + "\" \"" + data + "\"")
 		{ RedirectStandardInput = true, RedirectStandardOutput = true, UseShellExecute = false, StandardOutputEncoding = Encoding.UTF8 };
+		info.Environment["LC_ALL"] = locale;
 		process = Process.Start(info);
 		process.OutputDataReceived += (s, e) => { if (e.Data != null) lock (log) log.Append(e.Data).Append('\n'); };
 		process.BeginOutputReadLine();

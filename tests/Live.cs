@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -25,6 +26,7 @@ static class Live
 				.Where(f => !f.IsLiteral && !f.IsInitOnly).Select(f => (f, f.GetValue(null))).ToList();
 		}
 		foreach (var (field, value) in statics) field.SetValue(null, value);
+		CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 		Log = new StringWriter();
 		Console.SetOut(Log);
 		Host.BeginLoad(Game.Folder(prefs));

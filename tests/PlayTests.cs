@@ -99,6 +99,27 @@ public class PlayTests
 	}
 
 	[Fact]
+	public void UnderACommaLocaleTheDottedDataReadsAsWritten()
+	{
+		using (var g = new Game(Game.Folder(), "de_DE.UTF-8"))
+		{
+			g.Do("wait 4");
+			Talk(g, 6);
+			g.Do("wait 3.5", "click TutorialBalloon");
+			Assert.Equal((192, 682), Screens.Items(g.Screen()).Single());
+			g.Do("tap 192 682", "wait 2");
+			Assert.Contains("\"40.\" \"600\"", g.Screen());
+		}
+		using (var g = new Game(Game.Saved(), "de_DE.UTF-8"))
+		{
+			g.Do("wait 4", "click StoreButton", "click StoreUniversityButton");
+			Assert.Contains("\"アジア大学\" \"偏差値+1,5up\"", g.Screen());
+			g.Do("click StoreListBackButton", "click StoreItemButton");
+			Assert.Contains("\"えんぴつ\" \"偏差値+0,6up\"", g.Screen());
+		}
+	}
+
+	[Fact]
 	public void CollectingAnItemAddsItsGainWithTheBonus()
 	{
 		using (var g = new Game(Game.Saved(("PlayerDeviationBonus", 15))))

@@ -1,3 +1,6 @@
+using System;
+using Solleren;
+using UnityEngine;
 using Xunit;
 
 public class StartTests
@@ -17,5 +20,35 @@ public class StartTests
 		string again = Game.Play(data, "wait 4", "screen");
 		Assert.Contains("FloorCanvas: \"45.\" \"250\" \"2回目\" \"130コイン\"", again);
 		Assert.DoesNotContain("Exception", saved + again);
+	}
+}
+
+/// <summary>A scene loaded again beside the first: its managers.</summary>
+[Collection("live")]
+public class StartRuleTests
+{
+	[Fact]
+	public void ASecondManagerDestroysItselfAndLeavesTheFirstInCharge()
+	{
+		Live.Saved();
+		foreach (Type t in new[] { typeof(ThirdPartyManager), typeof(GameManager), typeof(UtilityManager), typeof(SoundManager), typeof(PlayerManager), typeof(ItemManager), typeof(FloorManager),
+			typeof(EventManager), typeof(MiniGameManager), typeof(StoreManager), typeof(DiaryManager), typeof(FeverManager), typeof(SettingManager), typeof(TutorialManager) })
+		{
+			object first = t.GetField("instance").GetValue(null);
+			new GameObject(t.Name, t);
+			Assert.Same(first, t.GetField("instance").GetValue(null));
+		}
+		Assert.True(GameManager.instance.IsSplashEnded);
+	}
+
+	[Fact]
+	public void AFeverManagerThatReplacesADestroyedOneRefillsTheFeverButton()
+	{
+		Live.Saved();
+		UnityEngine.Object.Destroy(FeverManager.instance.gameObject);
+		Host.Frame();
+		new GameObject("FeverManager", typeof(FeverManager));
+		Host.Run(361f);
+		Assert.Equal(1, FeverManager.instance.FeverCount);
 	}
 }

@@ -7,7 +7,6 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
-using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -32,8 +31,6 @@ namespace UnityEngine
 		/// <summary>Starts a new scene whose objects the host then builds; Awake waits for EndLoad.</summary>
 		public static void BeginLoad(string dataPath)
 		{
-			CultureInfo.DefaultThreadCurrentCulture = CultureInfo.InvariantCulture;
-			CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
 			objects.Clear(); components.Clear(); coroutines.Clear(); destroyQueue.Clear(); messages.Clear(); screenshots.Clear();
 			frame = 0; Time.time = 0f; Input.touches.Clear(); Input.pending.Clear();
 			Directory.CreateDirectory(dataPath);
