@@ -240,6 +240,17 @@ public class EventRuleTests
 		Assert.False(UtilityManager.instance.ScreenShotSprite.texture == null);
 	}
 
+	[Fact]
+	public void ThePictureDialogShowsItsCapture()
+	{
+		Live.Saved();
+		UnityEngine.Random.InitState(1);
+		Host.Click("CameraButton");
+		Host.Run(0.5f);
+		var shot = GameObject.Find("DialogCanvas(Clone)").transform.GetChild(1).GetChild(0).GetChild(0).GetComponent<UnityEngine.UI.Image>();
+		Assert.Equal(Screen.width, shot.sprite.texture.width);
+	}
+
 	static void ComeBackAfter(double seconds)
 	{
 		EventManager.instance.EventStart(EventManager.EventTypeEnum.FEVER_DIALOG_REVIEW);

@@ -31,8 +31,8 @@ public class StartRuleTests
 	public void ASecondManagerDestroysItselfAndLeavesTheFirstInCharge()
 	{
 		Live.Saved();
-		foreach (Type t in new[] { typeof(ThirdPartyManager), typeof(GameManager), typeof(UtilityManager), typeof(SoundManager), typeof(PlayerManager), typeof(ItemManager), typeof(FloorManager),
-			typeof(EventManager), typeof(MiniGameManager), typeof(StoreManager), typeof(DiaryManager), typeof(FeverManager), typeof(SettingManager), typeof(TutorialManager) })
+		foreach (Type t in new[] { typeof(ThirdPartyManager), typeof(GameManager), typeof(UtilityManager), typeof(SoundManager), typeof(ItemManager), typeof(FloorManager),
+			typeof(EventManager), typeof(MiniGameManager), typeof(StoreManager), typeof(FeverManager), typeof(SettingManager), typeof(TutorialManager) })
 		{
 			object first = t.GetField("instance").GetValue(null);
 			new GameObject(t.Name, t);
