@@ -15,7 +15,7 @@ public class iTween : MonoBehaviour
 
 	public static Hashtable Hash(params object[] args)
 	{
-		var table = new Hashtable(StringComparer.OrdinalIgnoreCase);
+		var table = new Hashtable();
 		for (int i = 0; i + 1 < args.Length; i += 2) table[args[i]] = args[i + 1];
 		return table;
 	}
@@ -24,7 +24,6 @@ public class iTween : MonoBehaviour
 
 	public static void MoveTo(GameObject target, Hashtable args)
 	{
-		args = new Hashtable(args, StringComparer.OrdinalIgnoreCase);
 		iTween tween = target.AddComponent<iTween>();
 		tween.local = args["islocal"] is bool b && b;
 		tween.startY = tween.local ? target.transform.localPosition.y : target.transform.position.y;
@@ -37,7 +36,6 @@ public class iTween : MonoBehaviour
 
 	public static void ScaleUpdate(GameObject target, Hashtable args)
 	{
-		args = new Hashtable(args, StringComparer.OrdinalIgnoreCase);
 		Vector3 s = target.transform.localScale;
 		float x = Float(args, "x", s.x), time = Float(args, "time", 1f);
 		s.x += (x - s.x) * Mathf.Clamp01(Time.deltaTime / Mathf.Clamp(time, 1e-3f, float.MaxValue) * 4f);
