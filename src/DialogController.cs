@@ -36,12 +36,12 @@ namespace Solleren {
 			string screenPath = Application.persistentDataPath + "/" + ScreenShotFileName;
 			yield return new WaitForEndOfFrame();
 			byte[] readBinary = File.ReadAllBytes (screenPath);
-			var sprite = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
-			sprite.LoadImage(readBinary);
-			sprite.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
-			sprite.Apply();
+			var texture = new Texture2D(Screen.width, Screen.height, TextureFormat.RGB24, false);
+			texture.LoadImage(readBinary);
+			texture.ReadPixels(new Rect(0, 0, Screen.width, Screen.height), 0, 0, false);
+			texture.Apply();
 			// テクスチャをスプライトに変換
-			Sprite newSprite = Sprite.Create(sprite, new Rect(0, 0, Screen.width, Screen.height), new Vector2(0, 0));
+			Sprite newSprite = Sprite.Create(texture, new Rect(0, 0, Screen.width, Screen.height), new Vector2(0, 0));
 			pictureSprite = newSprite;
 			yield return new WaitForEndOfFrame();
 			transform.GetChild (1).GetChild (0).GetChild (0).GetComponent<Image> ().sprite = newSprite;

@@ -312,9 +312,9 @@ namespace Solleren
                     // indexが無い(エラー回避)
                     if (TutorialJson["itemGets"].Count > TapCount)
                     {
-                        JsonNode itemHowToGetJson = TutorialJson["itemGets"][TapCount];
+                        JsonNode itemGetsJson = TutorialJson["itemGets"][TapCount];
                         // メッセージ表示
-                        BalloonText.text = itemHowToGetJson["message"].Get<string>();
+                        BalloonText.text = itemGetsJson["message"].Get<string>();
                         // 非表示にしてからタップ不可
                         TouchTriangle.gameObject.SetActive(false);
                         TouchButton.interactable = false;
@@ -329,15 +329,15 @@ namespace Solleren
                     // indexが無い(エラー回避)
                     if (TutorialJson["exam"].Count > TapCount)
                     {
-                        JsonNode itemHowToGetJson = TutorialJson["exam"][TapCount];
-                        float x = Screen.width * float.Parse(itemHowToGetJson["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
-                        float y = Screen.height * float.Parse(itemHowToGetJson["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
+                        JsonNode examJson = TutorialJson["exam"][TapCount];
+                        float x = Screen.width * float.Parse(examJson["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
+                        float y = Screen.height * float.Parse(examJson["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
                         TouchTriangle.position = new Vector3(x, y, 0f);
                         TouchTriangle.gameObject.SetActive(true);
-                        TouchButton.interactable = bool.Parse(itemHowToGetJson["tap"].Get<string>());
+                        TouchButton.interactable = bool.Parse(examJson["tap"].Get<string>());
 
                         // メッセージ表示
-                        BalloonText.text = itemHowToGetJson["message"].Get<string>();
+                        BalloonText.text = examJson["message"].Get<string>();
 
                         // index == 最大数-1の場合にイベント終了
                         if (TutorialJson["exam"].Count - 1 <= TapCount)
@@ -355,14 +355,14 @@ namespace Solleren
                     // indexが無い(エラー回避)
                     if (TutorialJson["store"].Count > TapCount)
                     {
-                        JsonNode itemHowToGetJson = TutorialJson["store"][TapCount];
-                        float x = Screen.width * float.Parse(itemHowToGetJson["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
-                        float y = Screen.height * float.Parse(itemHowToGetJson["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
+                        JsonNode storeJson = TutorialJson["store"][TapCount];
+                        float x = Screen.width * float.Parse(storeJson["x"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
+                        float y = Screen.height * float.Parse(storeJson["y"].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);
                         TouchTriangle.position = new Vector3(x, y, 0f);
-                        TouchButton.interactable = bool.Parse(itemHowToGetJson["tap"].Get<string>());
+                        TouchButton.interactable = bool.Parse(storeJson["tap"].Get<string>());
 
                         // メッセージ表示
-                        BalloonText.text = itemHowToGetJson["message"].Get<string>();
+                        BalloonText.text = storeJson["message"].Get<string>();
 
                         // index == 最大数-1の場合にイベント終了
                         if (TutorialJson["store"].Count - 1 <= TapCount)
@@ -442,8 +442,8 @@ namespace Solleren
             TutorialJson = LoadData.LoadJson("Tutorial");
 
             // 生成
-            Canvas obj = Instantiate(TutorialCanvas, new Vector3(0, 0, 0), Quaternion.identity) as Canvas;
-            TutorialTransformInstance = obj.transform;
+            Canvas tutorialCanvasInstance = Instantiate(TutorialCanvas, new Vector3(0, 0, 0), Quaternion.identity) as Canvas;
+            TutorialTransformInstance = tutorialCanvasInstance.transform;
         
             MiniGameFilter = TutorialTransformInstance.GetChild(1).GetChild(2).gameObject;
             StoreFilter = TutorialTransformInstance.GetChild(1).GetChild(3).gameObject;
@@ -475,8 +475,8 @@ namespace Solleren
 
                 // 会話リストGET
                 EventManager.instance.TalksClassList = new List<TalkClass>();
-                JsonNode itemTalksJson = TutorialJson["prologue"]["talk"];
-                EventManager.instance.InitTalkList(itemTalksJson);
+                JsonNode prologueTalksJson = TutorialJson["prologue"]["talk"];
+                EventManager.instance.InitTalkList(prologueTalksJson);
 
                 // キャラ絵
                 string tag = PlayerManager.instance.CharacterDictionary[PlayerManager.instance.PlayerStatus.Level].Tag;

@@ -107,7 +107,7 @@ namespace Solleren
 				long LReviewedTime = GameManager.instance.OnPauseAwakeTime - GameManager.instance.OnPauseTime;
 				// TicksPerMillisecond * 1000 is 10,000,000 ticks per second, so 350,000,000 ticks
 				// away gives 35 seconds; the division truncates.
-				int LArrivalSeconds = (int)(LReviewedTime / (long)(TimeSpan.TicksPerMillisecond * 1000));
+				int LArrivalSeconds = (int)(LReviewedTime / (TimeSpan.TicksPerMillisecond * 1000));
 
 				// Staying away longer than REVIEW_TIME is taken as a completed review; a shorter
 				// absence just ends the current event with no reward.
@@ -117,9 +117,9 @@ namespace Solleren
 					// even across restarts.
 					IsReviewEnded = true;
 
-					// The success event is started only while EventTypeVal is 7; otherwise the
-					// flag is still stored.
-					if (EventManager.instance.EventTypeVal == 7)
+					// The success event is started only while EventTypeVal is FEVER_DIALOG_REVIEW;
+					// otherwise the flag is still stored.
+					if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.FEVER_DIALOG_REVIEW)
 					{
 						// レビューダイアログ表示イベント発生
 						FeverManager.instance.EventStart(FeverManager.EventTypeEnum.FEVER_DIALOG_REVIEW_SUCCESS);
@@ -344,7 +344,7 @@ namespace Solleren
 				// the flag stays set.
 				long LSharedTimeTicks = long.Parse(PlayerPrefs.GetString(LSharedTimeKeyName, DateTime.Now.Ticks.ToString()));
 
-				int LShareTimePassageSeconds = (int)((DateTime.Now.Ticks - LSharedTimeTicks)/(long)(TimeSpan.TicksPerMillisecond * 1000));
+				int LShareTimePassageSeconds = (int)((DateTime.Now.Ticks - LSharedTimeTicks)/(TimeSpan.TicksPerMillisecond * 1000));
 				if(LShareTimePassageSeconds > LShareTime)	// 特典リセット
 				{
 					PlayerPrefs.SetString(LIsEndedKeyName, "false");
@@ -403,7 +403,7 @@ namespace Solleren
 			else if(LIsIncentiveEnded && isEnded == false)
 			{
 				long LSharedTimeTicks = long.Parse(PlayerPrefs.GetString(LSharedTimeKeyName, DateTime.Now.Ticks.ToString()));
-				int LShareTimePassageSeconds = (int)((DateTime.Now.Ticks - LSharedTimeTicks)/(long)(TimeSpan.TicksPerMillisecond * 1000));
+				int LShareTimePassageSeconds = (int)((DateTime.Now.Ticks - LSharedTimeTicks)/(TimeSpan.TicksPerMillisecond * 1000));
 
 				if(LShareTimePassageSeconds > LShareTime)
 				{
@@ -761,7 +761,7 @@ namespace Solleren
 			// Each branch loads a template from ShareTexts and fills placeholders with plain
 			// string Replace. Example: a university template with {0} becomes that university's
 			// Name. Any other object type, or null, returns an empty string.
-			JsonNode jn = LoadData.LoadJson("ShareTexts");
+			JsonNode LShareTextsJson = LoadData.LoadJson("ShareTexts");
 
 			string LShareText = string.Empty;
 
@@ -773,12 +773,12 @@ namespace Solleren
 					// isUniversityGokaku picks the gokaku template; false picks the ronin one.
 					if(isUniversityGokaku)	// 合格
 					{
-						string LMessage = jn["university"]["gokaku"]["message"].Get<string>();
+						string LMessage = LShareTextsJson["university"]["gokaku"]["message"].Get<string>();
 						LShareText = LMessage.Replace("{0}", LUniversityClass.Name);
 					}
 					else	// 不合格
 					{
-						string LMessage = jn["university"]["ronin"]["message"].Get<string>();
+						string LMessage = LShareTextsJson["university"]["ronin"]["message"].Get<string>();
 						LShareText = LMessage.Replace("{0}", LUniversityClass.Name);
 					}
 				}
@@ -788,7 +788,7 @@ namespace Solleren
 				CharacterClass LCharacterClass = (CharacterClass)classObj;
 				if(LCharacterClass != null)
 				{
-					string LMessage = jn["character"]["message"].Get<string>();
+					string LMessage = LShareTextsJson["character"]["message"].Get<string>();
 					LShareText = LMessage.Replace("{0}", LCharacterClass.Name);
 					LShareText = LShareText.Replace("{1}", LCharacterClass.Description);
 				}
@@ -798,7 +798,7 @@ namespace Solleren
 				ItemClass LItemClass = (ItemClass)classObj;
 				if(LItemClass != null)
 				{
-					string LMessage = jn["setback"]["message"].Get<string>();
+					string LMessage = LShareTextsJson["setback"]["message"].Get<string>();
 					LShareText = LMessage.Replace("{0}", LItemClass.Reason);
 				}
 			}
@@ -850,9 +850,8 @@ namespace Solleren
 			// posted score is the current value, cast to long.
 			PlayerManager.instance.PlayerStatus.MaxDeviation = PlayerManager.instance.PlayerStatus.CurrentDeviation;
 
-			string LID = string.Empty;
 			// Only the Android leaderboard ID is used.
-			LID = Config.ANDROID_LEADER_BOARD_ID;
+			string LID = Config.ANDROID_LEADER_BOARD_ID;
 
 			Social.ReportScore((long)PlayerManager.instance.PlayerStatus.MaxDeviation, LID,
 				(bool success) =>
@@ -894,10 +893,10 @@ namespace Solleren
 		public void FadeSwitchScreen(float interval, float maxAlpha, OnCallback onCallback = null)
 		{
 			Canvas LCanvasInstance = Instantiate(UtilityFadeSwitchScreenCanvas, new Vector3(0f, 0f, 0f), Quaternion.identity) as Canvas;
-			UtilityFadeSwitchScreenController LImageAlphaStatusController = LCanvasInstance.transform.GetComponent<UtilityFadeSwitchScreenController>();
+			UtilityFadeSwitchScreenController LFadeSwitchScreenController = LCanvasInstance.transform.GetComponent<UtilityFadeSwitchScreenController>();
 			// The fade coroutine runs on this manager, so it stops if this object is destroyed;
 			// onCallback is handed to DisplayDark unchanged.
-			StartCoroutine(LImageAlphaStatusController.DisplayDark(interval, maxAlpha, onCallback));
+			StartCoroutine(LFadeSwitchScreenController.DisplayDark(interval, maxAlpha, onCallback));
 		}
 
 		public bool IsJapanNetWork()
