@@ -32,9 +32,9 @@ namespace Solleren
 			ThumbnailParentTransform = DiaryManager.instance.ThumbnailTransform.GetChild(0);
             
 			var isFirstFlg = false;
-            foreach (var institution in StoreManager.instance.UniversityDictionary.Keys)
+            foreach (var key in StoreManager.instance.UniversityDictionary.Keys)
             {
-                var universityClass = StoreManager.instance.UniversityDictionary[institution];
+                var universityClass = StoreManager.instance.UniversityDictionary[key];
                 
                 buttonContentTransform.GetChild(universityClass.Number).GetComponent<Image>().sprite = Thumbnails[universityClass.Number]; //読み込んだ画像をボタンに代入する
                 

@@ -280,9 +280,9 @@ namespace Solleren
 
 			TalksClassList = new List<TalkClass>();
 
-			JsonNode coinApply = LoadData.LoadJson("LevelUpTalk");
+			JsonNode json = LoadData.LoadJson("LevelUpTalk");
 
-			JsonNode data = coinApply[PlayerManager.instance.PlayerStatus.Level.ToString()];
+			JsonNode data = json[PlayerManager.instance.PlayerStatus.Level.ToString()];
 
 			int index = UnityEngine.Random.Range(0, data.Count);
 			JsonNode talk = data[index]["talk"];
@@ -366,9 +366,9 @@ namespace Solleren
 
 			TalksClassList = new List<TalkClass>();
 
-			JsonNode coinApply = LoadData.LoadJson("SetbackItemTalk");
+			JsonNode json = LoadData.LoadJson("SetbackItemTalk");
 
-			JsonNode data = coinApply[ItemManager.instance.HitItemGameObject.name];
+			JsonNode data = json[ItemManager.instance.HitItemGameObject.name];
 
 			int index = UnityEngine.Random.Range(0, data.Count);
 			JsonNode talk = data[index]["talk"];

@@ -66,7 +66,7 @@ namespace Solleren{
 			JsonNode shareTextsJson = LoadData.LoadJson("ShareTexts");
 			string	shareMessage	= string.Empty;
 			yield  return GameManager.instance.StartCoroutine(UtilityManager.instance.TakeScreenShot());
-			byte[]	imageByte = (byte[])UtilityManager.instance.ScreenShotSprite.texture.EncodeToPNG();
+			byte[]	imageByte = UtilityManager.instance.ScreenShotSprite.texture.EncodeToPNG();
 			yield return new WaitForEndOfFrame();
 			if(type == UtilityManager.ShareTypeEnum.TWITTER){
 				shareMessage = shareTextsJson["screenshot"]["message"].Get<string>();

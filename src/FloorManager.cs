@@ -333,12 +333,12 @@ namespace Solleren{
 				for (double i = preDev; i <= currentDev; i += plusVal) {
 					FloorHeaderDeviationIntegerText.text = ((int)i) + ".";
 					//小数点第一位までの表記
-					FloorHeaderDeviationDecimalText.text = (((double)i % 1)).ToString("#0.000").Substring(2);
+					FloorHeaderDeviationDecimalText.text = (i % 1).ToString("#0.000").Substring(2);
 					yield return new WaitForSeconds(waite);
 				}
 			}
 			FloorHeaderDeviationIntegerText.text = ((int)currentDev) + ".";
-			FloorHeaderDeviationDecimalText.text = (((double)currentDev % 1)).ToString("#0.000").Substring(2);
+			FloorHeaderDeviationDecimalText.text = (currentDev % 1).ToString("#0.000").Substring(2);
 
 			yield break;
 		}

@@ -214,20 +214,20 @@ namespace Solleren{
 				}
 			}
 
-            int CreateIndex = UnityEngine.Random.Range(0, haveList.Count);
-			GameObject itemObject = ItemObjs[haveList[CreateIndex].Number];
-			Vector2 itemTransformEulerAngles = itemObject.transform.position;
+            int createIndex = UnityEngine.Random.Range(0, haveList.Count);
+			GameObject itemObject = ItemObjs[haveList[createIndex].Number];
+			Vector2 itemPosition = itemObject.transform.position;
 
 			// カメラから見た横方向の画面端から端までをビューポート座標　0 〜 1　などで表現
 			Vector2 LViewMin = Camera.main.ViewportToWorldPoint (new Vector2 (Config.DISPLAY_LIMIT_MIN_X, Config.DISPLAY_LIMIT_MIN_Y));
 			Vector2 LViewMax = Camera.main.ViewportToWorldPoint (new Vector2 (Config.DISPLAY_LIMIT_MAX_X, Config.DISPLAY_LIMIT_MAX_Y));
-			itemTransformEulerAngles.x = UnityEngine.Random.Range(LViewMin.x, LViewMax.x);
-			itemTransformEulerAngles.y = UnityEngine.Random.Range(LViewMin.y, LViewMax.y);
+			itemPosition.x = UnityEngine.Random.Range(LViewMin.x, LViewMax.x);
+			itemPosition.y = UnityEngine.Random.Range(LViewMin.y, LViewMax.y);
 
-			itemObject.transform.position = itemTransformEulerAngles;
+			itemObject.transform.position = itemPosition;
 
 			GameObject itemObjectInstance = Instantiate(itemObject, itemObject.transform.position, itemObject.transform.rotation) as GameObject;
-			itemObjectInstance.name = haveList[CreateIndex].Tag;
+			itemObjectInstance.name = haveList[createIndex].Tag;
 		}
 
 		/// <summary>
@@ -285,13 +285,13 @@ namespace Solleren{
 
 			int createIndex = UnityEngine.Random.Range(0, haveList.Count);
 			GameObject itemObject = ItemObjs[haveList[createIndex].Number];
-			Vector2 itemTransformEulerAngles = itemObject.transform.position;
+			Vector2 itemPosition = itemObject.transform.position;
 
 			// カメラから見た横方向の画面端から端までをビューポート座標　0 〜 1　などで表現
 			Vector2 LViewPoint = Camera.main.ViewportToWorldPoint (new Vector2 (x, y));
-			itemTransformEulerAngles = LViewPoint;
+			itemPosition = LViewPoint;
 
-			itemObject.transform.position = itemTransformEulerAngles;
+			itemObject.transform.position = itemPosition;
 
 			GameObject itemObjectInstance = Instantiate(itemObject, itemObject.transform.position, itemObject.transform.rotation) as GameObject;
 			itemObjectInstance.name = haveList[createIndex].Tag;

@@ -396,7 +396,7 @@ namespace Solleren{
 			
 			var MiniGameExaminationJsonList = LoadData.LoadJson("MiniGameExamination");
 			var universitiesJsonList = LoadData.LoadJson("universities");
-			int passingRatio = ( int )( long ) universitiesJsonList["ratios"][3]["ratio"].Get<long>();
+			int passingRatio = ( int ) universitiesJsonList["ratios"][3]["ratio"].Get<long>();
 			
 			foreach (string key in StoreManager.instance.UniversityDictionary.Keys) {
 				UniversityClass universityClass = StoreManager.instance.UniversityDictionary[key];
@@ -475,7 +475,7 @@ namespace Solleren{
 					string answer = answerJson["answer"].Get<string>();
 					AnswerClass answerClass = new AnswerClass( answer );
 					answerClass.AnswerResult = Convert.ToBoolean( answerJson[ "answerResult" ].Get<string>() );
-					answerClass.Ratio = ( int )( long ) answerJson[ "ratio" ].Get<long>();
+					answerClass.Ratio = ( int ) answerJson[ "ratio" ].Get<long>();
 					answerClass.Deviation = double.Parse( answerJson[ "deviation" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture );
 					answerClassList.Add( answerClass );
 				}

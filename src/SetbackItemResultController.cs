@@ -51,7 +51,7 @@ namespace Solleren{
 		public	IEnumerator	Share (UtilityManager.ShareTypeEnum type) {
 			HideFooterContent.SetActive(false);
 			yield  return GameManager.instance.StartCoroutine(UtilityManager.instance.TakeScreenShot());
-			byte[] imageByte = (byte[])UtilityManager.instance.ScreenShotSprite.texture.EncodeToPNG();
+			byte[] imageByte = UtilityManager.instance.ScreenShotSprite.texture.EncodeToPNG();
 			yield return new WaitForEndOfFrame();
 			string shareMessage = UtilityManager.instance.GetShareMessage(ItemManager.instance.ItemClassDictionary[ItemManager.instance.HitItemTag], false);
 			if(!string.IsNullOrEmpty(shareMessage)){

@@ -108,7 +108,7 @@ namespace Solleren
                             CreateStoreCanvasUI(type);
                         }
                         // バナー広告を生成
-                        ThirdPartyManager.instance.SwitchBannerAd(2);
+                        ThirdPartyManager.instance.SwitchBannerAd((int)EventManager.EventTypeEnum.PREPARE_STORE);
                         break;
                     case StoreManager.EventTypeEnum.UNIVERSITY:
                         CreateStoreCanvasUI(type);

@@ -96,11 +96,8 @@ namespace Solleren
             HideBannerAd();
 
             // Nend用HTML生成
-            string siteId = "";
-            string spotId = "";
-
-            siteId = NendSiteAndroidID;
-            spotId = NendSpotAndroidID;
+            string siteId = NendSiteAndroidID;
+            string spotId = NendSpotAndroidID;
 
             // 上
             WebViewTopFilePath = Path.Combine(Application.persistentDataPath, "icon_top_nend.html");
@@ -206,9 +203,8 @@ namespace Solleren
         /// パブリックメソッド
 
         // AD表示切り替え
-        public void SwitchBannerAd(int eventType = DEFOULT_TYPE)
+        public void SwitchBannerAd(int type = DEFOULT_TYPE)
         {
-            int type = eventType;
             if (BannerType == type && IsShowBannerAd)
             {
                 // 同じ広告の場合で広告を表示している場合は処理をしない
@@ -218,13 +214,13 @@ namespace Solleren
             switch (type)
             {
                 case DEFOULT_TYPE:
-                case (int)StoreManager.EventTypeEnum.UNIVERSITY:
-                case (int)StoreManager.EventTypeEnum.ITEM:
-                case (int)StoreManager.EventTypeEnum.ITEM_COUNT:
+                case (int)EventManager.EventTypeEnum.MINI_GAME:
+                case (int)EventManager.EventTypeEnum.PREPARE_STORE:
+                case (int)EventManager.EventTypeEnum.DIARY:
 
                     if (TutorialManager.instance.IsTutorialEnded)
                     {
-                        if (type == 1)
+                        if (type == (int)EventManager.EventTypeEnum.MINI_GAME)
                         {
                             // ミニゲーム
                             MiniGameNendAdBanner.Show();
@@ -232,7 +228,7 @@ namespace Solleren
                             DiaryNendAdBanner.Hide();
                             StoreNendAdBanner.Hide();
                         }
-                        else if (type == 3)
+                        else if (type == (int)EventManager.EventTypeEnum.DIARY)
                         {
                             // 日記
                             DiaryNendAdBanner.Show();
@@ -240,7 +236,7 @@ namespace Solleren
                             MiniGameNendAdBanner.Hide();
                             StoreNendAdBanner.Hide();
                         }
-                        else if (type == 2)
+                        else if (type == (int)EventManager.EventTypeEnum.PREPARE_STORE)
                         {
                             // ストア
                             StoreNendAdBanner.Show();
@@ -359,11 +355,10 @@ namespace Solleren
         {
             if (TutorialManager.instance.IsTutorialEnded)
             {
-                string id = spotId;
-                if (string.IsNullOrEmpty (id)) {
+                if (string.IsNullOrEmpty (spotId)) {
                     NendAdInterstitial.Instance.Show ();
                 } else {
-                    NendAdInterstitial.Instance.Show (id);
+                    NendAdInterstitial.Instance.Show (spotId);
                 }
             }
         }
