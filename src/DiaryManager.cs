@@ -263,15 +263,15 @@ namespace Solleren
 
             string shareMessage = String.Empty;
 
-            if (this.EventTypeVal == 0)
+            if (this.EventTypeVal == (int)EventTypeEnum.EXAM)
             {
                 shareMessage = UtilityManager.instance.GetShareMessage(this.ActiveUniversityClass, true);
             }
-            else if (this.EventTypeVal == 2)
+            else if (this.EventTypeVal == (int)EventTypeEnum.SETBACK)
             {
                 shareMessage = UtilityManager.instance.GetShareMessage(this.ActiveItemClass, true);
             }
-            else if (this.EventTypeVal == 1)
+            else if (this.EventTypeVal == (int)EventTypeEnum.CHARACTER)
             {
                 shareMessage = UtilityManager.instance.GetShareMessage(this.ActiveCharacterClass, true);
             }

@@ -86,17 +86,17 @@ namespace Solleren
 
 			scale = 1f;
 			
-			if (TutorialManager.instance.EventTypeVal == 6) //店舗チュートリアル中なら
+			if (TutorialManager.instance.EventTypeVal == (int)TutorialManager.EventTypeEnum.MINI_GAME) //店舗チュートリアル中なら
 			{
 			    TutorialManager.instance.EventStart(TutorialManager.EventTypeEnum.STORE); //店舗ボタンを操作可能にする
 			    EventManager.instance.EventEnd();
 			} 
-			else if (EventManager.instance.EventTypeVal == 17 ||
-			         EventManager.instance.EventTypeVal == 16) //画面遷移 17店舗から戻る　or 16レベルアップから戻ってきたとき
+			else if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SETBACK_MINI_GAME_PROLOGUE ||
+			         EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SETBACK_ITEM_PROLOGUE) //画面遷移 17店舗から戻る　or 16レベルアップから戻ってきたとき
 			{
 			    EventManager.instance.EventEnd(); //画面が明るくなったら操作可能にする
 			}
-			else if (EventManager.instance.EventTypeVal == 0) //試験合格後、アップグレード中なら
+			else if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.TUTORIAL) //試験合格後、アップグレード中なら
 			{
 			    TutorialManager.instance.EventStart(TutorialManager.EventTypeEnum.ITEM_HOW_TO_GET); //欠点を知る方法説明を開始する
 			}
@@ -121,7 +121,7 @@ namespace Solleren
             SoundManager.instance.PlayMusic(SoundManager.MusicTypeEnum.MAIN);
             SoundManager.instance.musicSource.mute = false;
 
-            if (EventManager.instance.EventTypeVal != 0) //通常以外の操作中なら
+            if (EventManager.instance.EventTypeVal != (int)EventManager.EventTypeEnum.TUTORIAL) //通常以外の操作中なら
             {
                 ThirdPartyManager.instance.SwitchBannerAd(EventManager.instance.EventTypeVal); //バナー表示
                 ThirdPartyManager.instance.ShowIconAd(); //広告表示

@@ -105,7 +105,7 @@ namespace Solleren{
 				if (EventManager.instance.IsEvent){
 					if (!TutorialManager.instance.IsTutorialEnded){
 						//チュートリアル中で見ることが可能なヘッダー
-						if (TutorialManager.instance.EventTypeVal != 0 && TutorialManager.instance.EventTypeVal != 6 && TutorialManager.instance.EventTypeVal != 4){
+						if (TutorialManager.instance.EventTypeVal != (int)TutorialManager.EventTypeEnum.PROLOGUE && TutorialManager.instance.EventTypeVal != (int)TutorialManager.EventTypeEnum.MINI_GAME && TutorialManager.instance.EventTypeVal != (int)TutorialManager.EventTypeEnum.LEVEL_UP){
 							if (!FloorCanvasContents.gameObject.activeSelf){
 								FloorCanvasContents.gameObject.SetActive(true);
 							}
@@ -116,7 +116,7 @@ namespace Solleren{
 						}
 					}else{
 						//家でのみ見れるヘッダーのONOFF
-						if (EventManager.instance.EventTypeVal == (int)EventTypeEnum.ALBUM){
+						if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SCREEN_SHOT){
 							if (!FloorCanvasContents.gameObject.activeSelf){
 								FloorCanvasContents.gameObject.SetActive(true);
 							}
@@ -222,7 +222,7 @@ namespace Solleren{
 		/// </summary>
 		public void ClickEventScreenShot(Button button){
             //アルバムのイベント中は動作させない
-            if (EventManager.instance.EventTypeVal == (int)EventTypeEnum.ALBUM) {
+            if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SCREEN_SHOT) {
                 return;
             }
             //スプラッシュ終了してなかったら動作させない

@@ -23,7 +23,7 @@ namespace Solleren
 			{
 				if (TutorialManager.instance.IsTutorialEnded) //チュートリアルが 済 なら
 				{
-					if (EventManager.instance.EventTypeVal == 4) //発生中のイベントが 欠点が現れたイベント（現カオス状態）なら
+					if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SCREEN_SHOT) //発生中のイベントが 欠点が現れたイベント（現カオス状態）なら
 					{
 						if (!GetComponent<Renderer>().enabled)
 						{
@@ -40,7 +40,7 @@ namespace Solleren
 				}
 				else //チュートリアル中なら
 				{
-					if (TutorialManager.instance.EventTypeVal == 4) //発生中のイベントが 欠点が現れたイベント（現カオス状態）なら
+					if (TutorialManager.instance.EventTypeVal == (int)TutorialManager.EventTypeEnum.LEVEL_UP) //発生中のイベントが 欠点が現れたイベント（現カオス状態）なら
 					{
 						if (GetComponent<Renderer>().enabled) //表示されていたら
 						{

@@ -250,13 +250,13 @@ namespace Solleren{
 		/// これをオンにすれば出現可能になる
 		/// しないとまだ持ってない
 		/// </summary>
-		public void SetItemCountHaveTag(string tag,  bool flag){
+		public void SetItemCountHaveTag(string tag,  bool isHave){
 			//アイテムの保持可能数
 			int CurrentLimitItemCount = ItemCountDictionary[tag];
 			if (CurrentLimitItemCount > LimitItemCount) {
 				LimitItemCount = CurrentLimitItemCount;
 			}
-			PlayerPrefs.SetString(tag + "Have", flag.ToString());
+			PlayerPrefs.SetString(tag + "Have", isHave.ToString());
 		}
 
 		/// <summary>

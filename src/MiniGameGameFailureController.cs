@@ -22,7 +22,7 @@ namespace Solleren
 			CharacterObj.GetComponent<Image> ().sprite = LoadData.LoadUniversityCharacter (MiniGameManager.instance.MiniGameClassInstance.Tag);
 			CharacterEyeObj.GetComponent<Image> ().sprite = LoadData.LoadUniversityCharacterEye (MiniGameManager.instance.MiniGameClassInstance.Tag);
 			UniversityNameText.text = StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Name;
-			StageText.text = "stage" + ((int)StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Number + 1).ToString ();
+			StageText.text = "stage" + (StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Number + 1).ToString ();
 			CharacterClass playerCharacterClass = PlayerManager.instance.CharacterDictionary [StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Number];
 			RectTransform rectTransform = (RectTransform)CharacterObj.transform;
 			float anchorX = rectTransform.anchorMin.x;

@@ -13,7 +13,7 @@ namespace Solleren
 		{
 			transform.GetChild(1).GetComponent<Image>().sprite = LoadData.LoadMultiple("universities")[StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Number];
 			UniversityNameText.text = StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Name;
-			StageText.text = "Stage" + ((int)StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Number + 1).ToString ();
+			StageText.text = "Stage" + (StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Number + 1).ToString ();
 			transform.GetChild(3).GetChild(0).GetComponent<Text>().text = "合格率：" + StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Ratio + "％";
 			float barValueRaw = (float)StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Ratio / 100;
 			transform.GetChild (3).GetChild (1).GetChild (0).localScale = new Vector3 (barValueRaw, 1f, 1f);

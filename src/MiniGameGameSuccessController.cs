@@ -18,7 +18,7 @@ namespace Solleren
 
 			transform.GetChild(1).GetComponent<Image>().sprite = LoadData.LoadUniversityCharacter(MiniGameManager.instance.MiniGameClassInstance.Tag);
 			UniversityNameText.text = StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Name;
-			StageText.text = "stage" + ((int)StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Number + 1).ToString ();
+			StageText.text = "stage" + (StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].Number + 1).ToString ();
 			MessageText.text = StoreManager.instance.UniversityDictionary [MiniGameManager.instance.MiniGameClassInstance.Tag].SuccessMessage;
 
 			SoundManager.instance.musicSource.mute = true;

@@ -82,9 +82,9 @@ namespace Solleren
 		public void CalculateSetCureTimeText()
 		{
 			miniGameTopExamExcuteCuredSec = MiniGameManager.instance.ExamExcuteCuredSec;
-			int baseMin = Config.EXAM_EXCUTE_CURE_TIME - miniGameTopExamExcuteCuredSec;
-			int min = (int)(baseMin / 60);
-			int sec = (int)(baseMin % 60);
+			int remainingSec = Config.EXAM_EXCUTE_CURE_TIME - miniGameTopExamExcuteCuredSec;
+			int min = remainingSec / 60;
+			int sec = remainingSec % 60;
 			string cureMinute = (min >= 10) ? min.ToString () : "0" + min.ToString ();
 			string cureSec = (sec >= 10) ? sec.ToString () : "0" + sec.ToString ();
 			CureTimeText.text = cureMinute + ":" + cureSec;
@@ -119,8 +119,8 @@ namespace Solleren
 						if (result) {
 							byte[] shareImageByte = UtilityManager.instance.ShareSprite.texture.EncodeToPNG();
 							File.WriteAllBytes(Application.persistentDataPath + "/" + UtilityManager.instance.ScreenShotFileName, shareImageByte);
-							JsonNode currentFloorData = LoadData.LoadJson("ShareTexts");
-							string shareMessage = currentFloorData["examCure"]["message"].Get<string>();
+							JsonNode shareTextsJson = LoadData.LoadJson("ShareTexts");
+							string shareMessage = shareTextsJson["examCure"]["message"].Get<string>();
 							SocialPost.twitter (shareMessage, shareImageByte, UtilityManager.CallbackExamTopExamCountUp);
 						}
 					});

@@ -125,12 +125,12 @@ namespace Solleren
 				}
 				else //イベント中なら
 				{
-                    if (EventManager.instance.EventTypeVal == 8 ||
-                        EventManager.instance.EventTypeVal == 10) //レベルアップイベント中なら
+                    if (EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.LEVEL_UP ||
+                        EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.LEVEL_UP_FADE_IN) //レベルアップイベント中なら
 					{
 						WalkMoveFadePlayer();
 					}
-					else if (!TutorialManager.instance.IsTutorialEnded && TutorialManager.instance.EventTypeVal == 1) //チュートリアル中、アイテムをタップする処理中なら
+					else if (!TutorialManager.instance.IsTutorialEnded && TutorialManager.instance.EventTypeVal == (int)TutorialManager.EventTypeEnum.ITEM_HOW_TO_GET) //チュートリアル中、アイテムをタップする処理中なら
 					{
 						if (IsPlayerMoving)
 						{
@@ -242,7 +242,7 @@ namespace Solleren
 		/// </summary>
 		public void StartEyeAnimation()
 		{
-			if (FeverManager.instance.EventTypeVal == 2)
+			if (FeverManager.instance.EventTypeVal == (int)FeverManager.EventTypeEnum.FEVER_MODE)
 			{
 				if (!EyeRightSprite.enabled)
 				{
@@ -412,7 +412,7 @@ namespace Solleren
 				
 				//チュートリアルなら座標が0になったらMinimumBallonを表示する
 				if (!TutorialManager.instance.IsTutorialEnded &&
-				    TutorialManager.instance.EventTypeVal == 1) //チュートリアル中 且 アイテムタップ移動中なら
+				    TutorialManager.instance.EventTypeVal == (int)TutorialManager.EventTypeEnum.ITEM_HOW_TO_GET) //チュートリアル中 且 アイテムタップ移動中なら
 				{
 					TutorialManager.instance.ClickEventTap(false);
 				}
@@ -450,7 +450,7 @@ namespace Solleren
 			var minPos = Camera.main.ViewportToWorldPoint(new Vector2(0, Config.DISPLAY_LIMIT_MIN_Y));
             var maxPos = Camera.main.ViewportToWorldPoint(new Vector2(Config.PLAYER_FADE_OUT_X, Config.DISPLAY_LIMIT_MAX_Y));
 
-            if(EventManager.instance.EventTypeVal == 10) //鑑定レベルアップから戻ってきたら
+            if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.LEVEL_UP_FADE_IN) //鑑定レベルアップから戻ってきたら
             {
                 velocity = new Vector2(-1f, 0f).normalized;
                 minPos = Camera.main.ViewportToWorldPoint(new Vector2(0.5f, Config.DISPLAY_LIMIT_MIN_Y));
@@ -471,13 +471,13 @@ namespace Solleren
 
 		    switch (EventManager.instance.EventTypeVal)
 		    {
-                case 8: //レベルアップ時 ツール屋にきたら
+                case (int)EventManager.EventTypeEnum.LEVEL_UP: //レベルアップ時 ツール屋にきたら
                     if (pos.x == maxPos.x)
                     {
                         EventManager.instance.EventStart(EventManager.EventTypeEnum.LEVEL_UP_TALK);
                     }
                     break;
-                case 10: //料金引き落としで 鑑定のレベルアップから戻ってきたら
+                case (int)EventManager.EventTypeEnum.LEVEL_UP_FADE_IN: //料金引き落としで 鑑定のレベルアップから戻ってきたら
                     if (pos.x == minPos.x)
                     {
                         StandAnimation();

@@ -106,9 +106,9 @@ namespace Solleren{
 			
 			for( int i = 0 ; i < json.Count ; i++ )
 			{
-				string name = ( string )json[ i ][ "name" ].Get<string>();
+				string name = json[ i ][ "name" ].Get<string>();
 				int number = ( int ) json[ i ]["number"].Get<long>();
-				string tag = ( string )json[i]["tag"].Get<string>();
+				string tag = json[i]["tag"].Get<string>();
 				int level = ( int ) json[ i ][ "level" ].Get<long>();
 				double deviation = double.Parse( json[ i ][ "deviation" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture );
 				double nextDeviation =  ( json.Count <= i + 1 ) ? Config.DEVIATION_LIMIT : double.Parse( json[ i + 1 ][ "deviation" ].Get<string>(), System.Globalization.CultureInfo.InvariantCulture);

@@ -15,13 +15,12 @@ namespace Solleren{
 			DiscoveryTitleText.fontSize = Config.FONT_SIZE_18;
 			BonusLabelText.fontSize  = Config.FONT_SIZE_18;
 			RatioLabelText.fontSize = Config.FONT_SIZE_18;
-			if(EventManager.instance.EventTypeVal == 1){
+			if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.MINI_GAME){
 				CoinTitleText.text = LoadData.LoadJson("CoinApply")["setback"][PlayerManager.instance.PlayerStatus.PreLevel.ToString()].Get<long>().ToString() + "コインプレゼント";
 				UniversityTitleName.text = StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Name;
-				string str = "合格率:" + StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Ratio.ToString() + "% → ";
+				string ratioLabel = "合格率:" + StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Ratio.ToString() + "% → ";
 				StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].RatioNumber++;
-				string str2 = str + StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Ratio.ToString() + "%";
-				RatioLabelText.GetComponent<Text>().text = str2;
+				RatioLabelText.GetComponent<Text>().text = ratioLabel + StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].Ratio.ToString() + "%";
 				if(!StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].IsFailureExperienced){
 					StoreManager.instance.UniversityDictionary[MiniGameManager.instance.MiniGameClassInstance.Tag].IsFailureExperienced = true;
 					DiscoveryTitleText.text = "新発見(ざせつ/不合格)";
@@ -29,12 +28,12 @@ namespace Solleren{
 				}else {
 					DiscoveryGameObject.SetActive(false);
 				}
-			}else if(EventManager.instance.EventTypeVal == 15){
+			}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SETBACK_ITEM_STATUS){
 				CoinTitleText.text = LoadData.LoadJson("CoinApply")["setback"][PlayerManager.instance.PlayerStatus.PreLevel.ToString()].Get<long>().ToString() + "コインプレゼント";
 				UniversityTitleName.text = ItemManager.instance.ItemClassDictionary[ItemManager.instance.HitItemTag].Reason;
-				string str = "ざせつ率:" + ItemManager.instance.ItemClassDictionary[ItemManager.instance.HitItemTag].Setback.ToString() + "% → ";
+				string ratioLabel = "ざせつ率:" + ItemManager.instance.ItemClassDictionary[ItemManager.instance.HitItemTag].Setback.ToString() + "% → ";
 				ItemManager.instance.ItemClassDictionary[ItemManager.instance.HitItemTag].Setback = 0;
-				RatioLabelText.GetComponent<Text>().text = str + ItemManager.instance.ItemClassDictionary[ItemManager.instance.HitItemTag].Setback.ToString() + "%";
+				RatioLabelText.GetComponent<Text>().text = ratioLabel + ItemManager.instance.ItemClassDictionary[ItemManager.instance.HitItemTag].Setback.ToString() + "%";
 				DiscoveryTitleText.text = "新発見(ざせつ/不合格)";
 				BonusLabelText.text = "偏差値ボーナス " + (PlayerManager.instance.PlayerStatus.DeviationBonus - Config.RATIO_BONUS).ToString() + "% → " + PlayerManager.instance.PlayerStatus.DeviationBonus.ToString() + "%";
 			}
@@ -50,10 +49,10 @@ namespace Solleren{
 		}
 		public void ClickEventRoninStart(){
 			SoundManager.instance.PlayEfect(SoundManager.EfectTypeEnum.BUTTON);
-			if(EventManager.instance.EventTypeVal == 1){
+			if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.MINI_GAME){
 				MiniGameManager.instance.EventEnd();
 				EventManager.instance.EventStart(EventManager.EventTypeEnum.SETBACK_MINI_GAME_PROLOGUE);
-			}else if(EventManager.instance.EventTypeVal == 15){
+			}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SETBACK_ITEM_STATUS){
 				EventManager.instance.EventStart(EventManager.EventTypeEnum.SETBACK_ITEM_PROLOGUE);
 			}
 		}

@@ -71,10 +71,10 @@ namespace Solleren
 
             UniversityClass preClass = null;
             int index = 0;
-            foreach (string universityName in StoreManager.instance.UniversityDictionary.Keys)
+            foreach (string universityTag in StoreManager.instance.UniversityDictionary.Keys)
             {
-                UniversityClass activeClass = (preClass == null) ? StoreManager.instance.UniversityDictionary[universityName] : preClass;
-                preClass = StoreManager.instance.UniversityDictionary[universityName];
+                UniversityClass activeClass = (preClass == null) ? StoreManager.instance.UniversityDictionary[universityTag] : preClass;
+                preClass = StoreManager.instance.UniversityDictionary[universityTag];
 
                 UniversityClass tmpClass = preClass;
 
@@ -150,8 +150,7 @@ namespace Solleren
         private void InitNode(int i, UnityEngine.Sprite[] thumbnails, string name, 
                               string description, int price, string tag, string preName, string preTag)
         {
-            GameObject node = null;
-            node = Instantiate(this.Node);
+            GameObject node = Instantiate(this.Node);
 
             //サムネイル
             if (tag.Contains("itemcount"))

@@ -199,20 +199,20 @@ namespace Solleren
         }
 
         // Dicからタグを探してセットHaveする(追加する)
-        public void SetHaveTag(string tag, bool flag)
+        public void SetHaveTag(string tag, bool isHave)
         {
             if (EventTypeVal == (int)EventTypeEnum.ITEM)
             {
-                ItemManager.instance.ItemClassDictionary[tag].IsHaveTag = flag;
+                ItemManager.instance.ItemClassDictionary[tag].IsHaveTag = isHave;
             }
             else if (EventTypeVal == (int)EventTypeEnum.ITEM_COUNT)
             {
                 
-                ItemManager.instance.SetItemCountHaveTag(tag, flag);
+                ItemManager.instance.SetItemCountHaveTag(tag, isHave);
             }
             else
             {
-                UniversityDictionary[tag].IsHaveTag = flag;
+                UniversityDictionary[tag].IsHaveTag = isHave;
             }
         }
 

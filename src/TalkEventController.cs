@@ -29,13 +29,13 @@ namespace Solleren{
 				node.transform.GetComponent<LayoutElement>().preferredHeight = Config.NODE_SIZE;
 				node.transform.SetParent(parentTransform, false);
 			}
-			if(EventManager.instance.EventTypeVal == 9){
+			if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.LEVEL_UP_TALK){
 				BackgroundImage.enabled = false;
 				WhiteShadowImage.color = new Color(1f, 1f, 1f, 0f);
-			}else if(EventManager.instance.EventTypeVal == 13 || EventManager.instance.EventTypeVal == 18){
+			}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SETBACK_ITEM_TALK || EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.FAKE_SETBACK_ITEM_TALK){
 				BackgroundImage.enabled = true;
 				WhiteShadowImage.color = new Color(1f, 1f, 1f, 0f);
-			}else if(EventManager.instance.EventTypeVal == 6){
+			}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.FEVER){
 				BackgroundImage.enabled = false;
 				WhiteShadowImage.color = new Color(1f, 1f, 1f, 0.65f);
 			}else{
@@ -88,30 +88,30 @@ namespace Solleren{
 
 		void CompleteHandler(){
 			if(touchCount > EventManager.instance.TalksClassList.Count + Config.MORE_NODE_COUNT){
-				if(EventManager.instance.EventTypeVal == 9){
+				if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.LEVEL_UP_TALK){
 					EventManager.instance.EventStart(EventManager.EventTypeEnum.LEVEL_UP_FADE_IN);
 					SoundManager.instance.musicSource.mute = false;
 				}
-				else if(EventManager.instance.EventTypeVal == 13){
+				else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SETBACK_ITEM_TALK){
 					EventManager.instance.EventStart(EventManager.EventTypeEnum.SETBACK_ITEM_RESULT);
-				}else if(EventManager.instance.EventTypeVal == 0){
+				}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.TUTORIAL){
 					UnityEngine.Object.Instantiate(FadeScreenCanvas, new Vector3(0f, 0f, 0f), Quaternion.identity);
-				}else if(EventManager.instance.EventTypeVal == 6){
+				}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.FEVER){
 					FeverManager.instance.EventStart(FeverManager.EventTypeEnum.TAP);
 					EventManager.instance.DestroyEventCanvasInstance();
 					SoundManager.instance.musicSource.mute = false;
-				}else if(EventManager.instance.EventTypeVal == 1){
+				}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.MINI_GAME){
 					MiniGameManager.instance.EventStart(MiniGameManager.EventTypeEnum.GAME_SELECT);
 					EventManager.instance.DestroyEventCanvasInstance();
 					SoundManager.instance.PlayMusic(SoundManager.MusicTypeEnum.QUIZ);
 					SoundManager.instance.musicSource.mute = false;
-				}else if(TutorialManager.instance.EventTypeVal == 6){
+				}else if(TutorialManager.instance.EventTypeVal == (int)TutorialManager.EventTypeEnum.MINI_GAME){
 					UnityEngine.Object.Instantiate(FadeScreenCanvas, new Vector3(0f, 0f, 0f), Quaternion.identity);
-				}else if(EventManager.instance.EventTypeVal == 18){
+				}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.FAKE_SETBACK_ITEM_TALK){
 					EventManager.instance.EventEnd();
 					SoundManager.instance.PlayMusic(SoundManager.MusicTypeEnum.MAIN);
 					SoundManager.instance.musicSource.mute = false;
-				}else if(EventManager.instance.EventTypeVal == 17 || EventManager.instance.EventTypeVal == 16){
+				}else if(EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SETBACK_MINI_GAME_PROLOGUE || EventManager.instance.EventTypeVal == (int)EventManager.EventTypeEnum.SETBACK_ITEM_PROLOGUE){
 					UnityEngine.Object.Instantiate(FadeScreenCanvas, new Vector3(0f, 0f, 0f), Quaternion.identity);
 				}else{
 					EventManager.instance.EventEnd();
