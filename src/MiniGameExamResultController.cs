@@ -13,7 +13,7 @@ namespace Solleren{
 			transform.GetChild(1).GetComponent<Image>().sprite = LoadData.LoadUniversityCharacter(MiniGameManager.instance.MiniGameClassInstance.Tag);
 			transform.GetChild(2).GetChild(0).GetComponent<Text>().text = "偏差値 +" + MiniGameManager.instance.ExaminationDeviation.ToString();
 			transform.GetChild(2).GetChild(1).GetComponent<Text>().text = "合格率：" + MiniGameManager.instance.ExaminationRatio.ToString() + "％";
-			float	expection = (float)MiniGameManager.instance.ExaminationRatio / 100f;
+			float	expection = MiniGameManager.instance.ExaminationRatio / 100f;
 			BarImageTrans.localScale = new Vector3(expection, 1f, 1f);
 			SoundManager.instance.musicSource.mute = true;
 		}

@@ -27,8 +27,8 @@ namespace Solleren
 			RectTransform rectTransform = (RectTransform)CharacterObj.transform;
 			float anchorX = rectTransform.anchorMin.x;
 			float anchorY = rectTransform.anchorMin.y;
-			float adjustmentWidth = (float)Screen.width * (1 - anchorX);
-			float adjustmentHeight = (float)Screen.height * (1 - anchorY);
+			float adjustmentWidth = Screen.width * (1 - anchorX);
+			float adjustmentHeight = Screen.height * (1 - anchorY);
 			CharacterObj.transform.localPosition = new Vector3 ((float)(-adjustmentWidth * playerCharacterClass.RoninUIClass.Rightmargin), (float)(-adjustmentHeight * playerCharacterClass.RoninUIClass.Topmargin), 0);
 			CharacterObj.transform.localScale = new Vector3 ((float)playerCharacterClass.RoninUIClass.Scale, (float)playerCharacterClass.RoninUIClass.Scale, 1f);
 			CharacterEyeObj.transform.localPosition = new Vector3 (adjustmentWidth * (float)playerCharacterClass.RoninUIClass.EyeClass.X, -adjustmentHeight * (float)playerCharacterClass.RoninUIClass.EyeClass.Y, 0);
