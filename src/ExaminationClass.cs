@@ -28,7 +28,7 @@ namespace Solleren {
 		{
 			set {
 				if (value is List<AnswerClass>) {
-					answerClassList = (List<AnswerClass>)value;
+					answerClassList = value;
 				}
 			}
 			get {

@@ -24,9 +24,9 @@ namespace Solleren{
 			if(TutorialManager.instance.IsTutorialEnded && !EventManager.instance.IsEvent && GameManager.instance.IsSplashEnded){
 				if(!(UtilityManager.instance.IsReviewEnded || UtilityManager.instance.IsAppleReview)){
 					if(FeverManager.instance.FeverCount > 0){
-						string	close	= "星5でレビューをしてゲット！";
-						close	= "星5ﾚﾋﾞｭｰでｹﾞｯﾄ!";
-						DialogManager.Instance.ShowCustomDialog("やる気ボタン", "やる気ボタンを使うと、フィーバーが発生！", close, "使う", "やめとく",(string result) => {
+						string	reviewLabel	= "星5でレビューをしてゲット！";
+						reviewLabel	= "星5ﾚﾋﾞｭｰでｹﾞｯﾄ!";
+						DialogManager.Instance.ShowCustomDialog("やる気ボタン", "やる気ボタンを使うと、フィーバーが発生！", reviewLabel, "使う", "やめとく",(string result) => {
 							if(result.Equals("decide1")){
 								EventManager.instance.EventStart(EventManager.EventTypeEnum.FEVER_DIALOG_REVIEW);
 							}else if(result.Equals("decide2")){

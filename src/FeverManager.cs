@@ -205,8 +205,8 @@ namespace Solleren
 			//セリフリストを初期化
 			EventManager.instance.InitTalkList(talk);
 
-			int mod = index % FeverThumbnailSprites.Length;
-			EventManager.instance.TalkThumbnailScreenObject.transform.GetComponent<Image>().sprite = FeverThumbnailSprites[mod];
+			int thumbnailIndex = index % FeverThumbnailSprites.Length;
+			EventManager.instance.TalkThumbnailScreenObject.transform.GetComponent<Image>().sprite = FeverThumbnailSprites[thumbnailIndex];
 
 			EventManager.instance.InitTalkEvent(EventManager.instance.TalkThumbnailScreenObject);
 		}

@@ -135,8 +135,7 @@ namespace Solleren{
 		public bool IsPause {
 			set { PlayerPrefs.SetString("IsPause", value.ToString()); }
 			get {
-				bool isPause = bool.Parse(PlayerPrefs.GetString("IsPause", "false"));
-				return isPause;
+				return bool.Parse(PlayerPrefs.GetString("IsPause", "false"));
 			}
 		}
 		#endregion

@@ -132,7 +132,7 @@ namespace Solleren{
 		// Use this for initialization
 		void Start(){
 			//アイテム出し直し
-			long SpanTime = (GameManager.instance.OnAwakeTime - GameManager.instance.OnQuitTime) / 10000000;
+			long SpanTime = (GameManager.instance.OnAwakeTime - GameManager.instance.OnQuitTime) / TimeSpan.TicksPerSecond;
 			SetInstantiateTutorialItemTimeSpan(SpanTime);
 
 			//アイテム生成感覚で生成する
@@ -149,7 +149,7 @@ namespace Solleren{
 		void OnApplicationPause(bool isPause){
 			if (!GameManager.instance.IsAwake) {
 				if (!isPause) {
-					long SpanTime = (GameManager.instance.OnPauseAwakeTime - GameManager.instance.OnPauseTime) / 10000000;
+					long SpanTime = (GameManager.instance.OnPauseAwakeTime - GameManager.instance.OnPauseTime) / TimeSpan.TicksPerSecond;
 					SetInstantiateTutorialItemTimeSpan(SpanTime);
 				}
 			}
@@ -312,8 +312,8 @@ namespace Solleren{
 			//チュートリアルが終了していたとき
 			if (TutorialManager.instance.IsTutorialEnded){
 				//アイテム出し直し
-				int spinTime = (int)spanTime / (int)Config.INSTANTIATE_ITEM_TIME[0];
-				for (int i = 1 ; i < spinTime; i++) {
+				int instantiateCount = (int)spanTime / (int)Config.INSTANTIATE_ITEM_TIME[0];
+				for (int i = 1 ; i < instantiateCount; i++) {
 					//持っているアイテム数より必要なアイテム数が多ければ
 					if (LimitItemCount >= CurrentItemCount) {
 						InstantiateItem();
@@ -331,7 +331,7 @@ namespace Solleren{
 		/// </summary>
 		public IEnumerator InstantiateTargetBalloon(string message, TargetTypeEnum type){
 			//映すオブジェクトの位置を取得
-			Vector2 TargetWorldPoint = Camera.main.WorldToViewportPoint (PlayerManager.instance.PlayerInstance.transform.position);
+			Vector2 targetScreenPoint = Camera.main.WorldToViewportPoint (PlayerManager.instance.PlayerInstance.transform.position);
 			//UIのキャンバスオブジェクトFloorCanvasなどを参考にすると分かりやすい
 			//それに(0~960, 0~540 とキャンバスに映して行こうとすると是非上記のようなupdate動作しない方がいい)
 			//スクロールが起きる場合は不安定になると思います。画面が回転した時を考慮してない
@@ -360,12 +360,12 @@ namespace Solleren{
 			}
 
 			//ここはoffsetを考慮する
-			TargetWorldPoint.x = TargetWorldPoint.x * Screen.width + Screen.width * LaddX;
-			TargetWorldPoint.y = TargetWorldPoint.y * Screen.height + Screen.height * LaddY;
+			targetScreenPoint.x = targetScreenPoint.x * Screen.width + Screen.width * LaddX;
+			targetScreenPoint.y = targetScreenPoint.y * Screen.height + Screen.height * LaddY;
 
 			GameObject balloonObject = Instantiate(LtargetTransform.gameObject, LtargetTransform.position, LtargetTransform.rotation) as GameObject;
 			balloonObject.transform.SetParent(FloorManager.instance.FloorCanvasInstance.transform,false);
-			balloonObject.transform.position = TargetWorldPoint;
+			balloonObject.transform.position = targetScreenPoint;
 			yield break;
 		}
 		#endregion

@@ -30,7 +30,7 @@ namespace Solleren {
 		{
 			set {
 				if (value is List<TalkClass>) {
-					talksClassList = (List<TalkClass>)value;
+					talksClassList = value;
 				}
 			}
 			get {
@@ -42,7 +42,7 @@ namespace Solleren {
 		{
 			set {
 				if (value is List<ExaminationClass>) {
-					examinationClassList = (List<ExaminationClass>)value;
+					examinationClassList = value;
 				}
 			}
 			get {

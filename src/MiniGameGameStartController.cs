@@ -78,9 +78,9 @@ namespace Solleren
 			if (examinationClassList.Count > questionCount) {
 				examinationClass = examinationClassList [questionCount];
 				answerClassList = examinationClass.AnswerClassList;
-				int ansX = (answerClassList.Count >= 4)? 4: answerClassList.Count;
+				int answerMaxCount = (answerClassList.Count >= 4)? 4: answerClassList.Count;
 				// 回答解のCell生成
-				for (int i = 0; i < ansX; i++) {
+				for (int i = 0; i < answerMaxCount; i++) {
 					int ansI = i;
 					Transform ansButtonTrans = AnsButtonTranses [ansI];
 					// 不要なポジショニングリセット
@@ -105,7 +105,7 @@ namespace Solleren
 							SoundManager.instance.PlayEfect (SoundManager.EfectTypeEnum.QUIZ_INCORRECT);
 						}
 						// 選択肢の消去
-						for (int j = 0; j < ansX; j++) {
+						for (int j = 0; j < answerMaxCount; j++) {
 							AnswerButtons [j].interactable = false;
 							if (!answerClassList [j].AnswerResult) {
 								AnsButtonTranses [j].GetComponent<Animation> ().Play ("FailureOut");

@@ -99,11 +99,11 @@ namespace Solleren{
 		{
 			if( !GameManager.instance.IsPause )
 			{
-				long spanTime = ( GameManager.instance.OnAwakeTime - GameManager.instance.OnQuitTime ) / 10000000;
+				long spanTime = ( GameManager.instance.OnAwakeTime - GameManager.instance.OnQuitTime ) / TimeSpan.TicksPerSecond;
 				SetExamExcuteCureByTimeSpan( spanTime );
 			}else{
 				long spanTime = ( GameManager.instance.OnAwakeTime -
-								GameManager.instance.OnPauseTime ) / 10000000;
+								GameManager.instance.OnPauseTime ) / TimeSpan.TicksPerSecond;
 				SetExamExcuteCureByTimeSpan( spanTime );
 			}
 		}
@@ -126,7 +126,7 @@ namespace Solleren{
 					PlayerPrefs.Save();
 				}else{
 					long spanTime = ( GameManager.instance.OnPauseAwakeTime -
-									GameManager.instance.OnPauseTime ) / 10000000;
+									GameManager.instance.OnPauseTime ) / TimeSpan.TicksPerSecond;
 					SetExamExcuteCureByTimeSpan( spanTime );
 				}
 			}
@@ -437,9 +437,9 @@ namespace Solleren{
 		    }
 			for (int i = 0; i < examinationRandoms.Length; i++)
 			{
-			    int randomCount = rnd.Next(examinationCount);
-			    int randomSuf = examinationRandoms[randomCount];
-			    examinationRandoms[randomCount] = examinationRandoms[0];
+			    int randomIndex = rnd.Next(examinationCount);
+			    int randomSuf = examinationRandoms[randomIndex];
+			    examinationRandoms[randomIndex] = examinationRandoms[0];
 			    examinationRandoms[0] = randomSuf;
 			}
 
@@ -461,9 +461,9 @@ namespace Solleren{
 				}
 				for (int j = 0; j < answerRandoms.Length; j++)
 				{
-					int randomCount = rnd.Next( answerCount );
-					int randomSuf = answerRandoms[ randomCount ];
-					answerRandoms[ randomCount ] = answerRandoms[ 0] ;
+					int randomIndex = rnd.Next( answerCount );
+					int randomSuf = answerRandoms[ randomIndex ];
+					answerRandoms[ randomIndex ] = answerRandoms[ 0] ;
 					answerRandoms[0] = randomSuf;
 				}
 

@@ -212,8 +212,8 @@ namespace Solleren{
 			try{
 				if( EventManager.instance.EventTypeVal == ( int )EventManager.EventTypeEnum.LEVEL_UP_FADE_IN )
 				{
-					Vector2 displayCenter = Camera.main.ViewportToWorldPoint(new Vector2( Config.PLAYER_FADE_OUT_X , Config.DISPLAY_LIMIT_MAX_Y ) );
-					PlayerInstance = Instantiate( Player[ PlayerStatus.Level ] , new Vector3( displayCenter.x, 0 , 0 ) , Quaternion.identity) as GameObject;
+					Vector2 fadeOutPos = Camera.main.ViewportToWorldPoint(new Vector2( Config.PLAYER_FADE_OUT_X , Config.DISPLAY_LIMIT_MAX_Y ) );
+					PlayerInstance = Instantiate( Player[ PlayerStatus.Level ] , new Vector3( fadeOutPos.x, 0 , 0 ) , Quaternion.identity) as GameObject;
 				}else
 				{
 					PlayerInstance = Instantiate( Player[ PlayerStatus.Level ] , new Vector3( 0, 0 , 0 ) , Quaternion.identity) as GameObject;

@@ -76,11 +76,11 @@ namespace Solleren
                 UniversityClass activeClass = (preClass == null) ? StoreManager.instance.UniversityDictionary[universityTag] : preClass;
                 preClass = StoreManager.instance.UniversityDictionary[universityTag];
 
-                UniversityClass tmpClass = preClass;
+                UniversityClass universityClass = preClass;
 
-                string description = "偏差値+" + tmpClass.UpDeviation.ToString() + "up";
-                this.InitNode(index, logoSprites, tmpClass.Name, description, tmpClass.Price, 
-                              tmpClass.Tag, activeClass.Name, activeClass.Tag);
+                string description = "偏差値+" + universityClass.UpDeviation.ToString() + "up";
+                this.InitNode(index, logoSprites, universityClass.Name, description, universityClass.Price, 
+                              universityClass.Tag, activeClass.Name, activeClass.Tag);
                 index++;
             }
 
