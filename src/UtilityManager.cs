@@ -105,9 +105,9 @@ namespace Solleren
 				// Both stamps are taken from GameManager and are assumed to be tick counts, which
 				// the next line converts.
 				long LReviewedTime = GameManager.instance.OnPauseAwakeTime - GameManager.instance.OnPauseTime;
-				// TicksPerMillisecond * 1000 is 10,000,000 ticks per second, so 350,000,000 ticks
+				// TicksPerSecond is 10,000,000 ticks, so 350,000,000 ticks
 				// away gives 35 seconds; the division truncates.
-				int LArrivalSeconds = (int)(LReviewedTime / (TimeSpan.TicksPerMillisecond * 1000));
+				int LArrivalSeconds = (int)(LReviewedTime / TimeSpan.TicksPerSecond);
 
 				// Staying away longer than REVIEW_TIME is taken as a completed review; a shorter
 				// absence just ends the current event with no reward.
@@ -344,7 +344,7 @@ namespace Solleren
 				// the flag stays set.
 				long LSharedTimeTicks = long.Parse(PlayerPrefs.GetString(LSharedTimeKeyName, DateTime.Now.Ticks.ToString()));
 
-				int LShareTimePassageSeconds = (int)((DateTime.Now.Ticks - LSharedTimeTicks)/(TimeSpan.TicksPerMillisecond * 1000));
+				int LShareTimePassageSeconds = (int)((DateTime.Now.Ticks - LSharedTimeTicks)/TimeSpan.TicksPerSecond);
 				if(LShareTimePassageSeconds > LShareTime)	// 特典リセット
 				{
 					PlayerPrefs.SetString(LIsEndedKeyName, "false");
@@ -403,7 +403,7 @@ namespace Solleren
 			else if(LIsIncentiveEnded && isEnded == false)
 			{
 				long LSharedTimeTicks = long.Parse(PlayerPrefs.GetString(LSharedTimeKeyName, DateTime.Now.Ticks.ToString()));
-				int LShareTimePassageSeconds = (int)((DateTime.Now.Ticks - LSharedTimeTicks)/(TimeSpan.TicksPerMillisecond * 1000));
+				int LShareTimePassageSeconds = (int)((DateTime.Now.Ticks - LSharedTimeTicks)/TimeSpan.TicksPerSecond);
 
 				if(LShareTimePassageSeconds > LShareTime)
 				{
